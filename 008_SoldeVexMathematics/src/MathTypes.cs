@@ -1,0 +1,10 @@
+namespace SoldeVex.Mathematics
+{
+  /// <summary>
+  /// Declares no members.
+  /// </summary>
+  public class MathTypes
+  {
+
+  }
+}
