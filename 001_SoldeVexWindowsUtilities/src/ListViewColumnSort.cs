@@ -243,10 +243,10 @@ namespace SoldeVex.Windows.Utilities
     public override int Compare(object x, object y)
     {
 			try {
-        // Casts the ListViewItems themselves to DateTime, which always throws, so every pair
-        // compares equal and the sort direction is never used.
-        DateTime xDT = (DateTime)x, yDT = (DateTime)y;
-        if (xDT != yDT) return (xDT < yDT) ? -1 : 1;
+        // Compares the dates in the cells' text; a cell that is no date leaves the pair equal.
+        DateTime xDT, yDT;
+        if (DateTime.TryParse(((ListViewItem)x).SubItems[m_column].Text, out xDT) && DateTime.TryParse(((ListViewItem)y).SubItems[m_column].Text, out yDT) && xDT != yDT)
+          return ((xDT < yDT) == (m_sortOrder == SortOrder.Ascending)) ? -1 : 1;
 			}
 			catch {
 			}
@@ -274,10 +274,10 @@ namespace SoldeVex.Windows.Utilities
       String ty = ((ListViewItem)y).SubItems[m_column].Text;
 			try {
         DateTime xDT, yDT;
-        // Parsing uses the current culture. When either cell fails to parse, the pair counts as
-        // equal, and the sort direction is not applied.
-        if (DateTime.TryParse(tx, out xDT) && DateTime.TryParse(ty, out yDT)) {
-          if (xDT != yDT) return (xDT < yDT) ? -1 : 1;
+        // Parsing reads d/M/yyyy H:m. When either cell fails to parse, the pair counts as equal.
+        if (DateTime.TryParseExact(tx, "d/M/yyyy H:m", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out xDT) &&
+            DateTime.TryParseExact(ty, "d/M/yyyy H:m", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out yDT)) {
+          if (xDT != yDT) return ((xDT < yDT) == (m_sortOrder == SortOrder.Ascending)) ? -1 : 1;
         }
 			}
 			catch {

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Xml;
-using SoldeVex.CaltaZo.Common;
 
 namespace SoldeVex.CaltaZo.Database
 {

@@ -216,8 +216,8 @@ namespace SoldeVex.Mathematics
       {
         double hMeterNord = pair.Second;
         double hDelta = pair.First;
-        double dbx = ay + fxa * hMeterNord + fya * hDelta;
-        double dby = ax + fya * hMeterNord - fxa * hDelta;
+        double dbx = ay + fya * hMeterNord + fxa * hDelta;
+        double dby = ax + fxa * hMeterNord - fya * hDelta;
         // The sums are built with swapped names, so dby becomes the X and dbx the Y of the new
         // Point.
         points.Add(new Point((int)System.Math.Round(dby, 0), (int)System.Math.Round(dbx, 0)));

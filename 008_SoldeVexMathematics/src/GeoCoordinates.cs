@@ -56,9 +56,8 @@ namespace SoldeVex.Mathematics
     /// <returns></returns>
     public static string GradToDezimal(double value, int precision, bool fAlwaysPositiv)
     {
-      // Adding 360 moves negative angles into the positive range, but a value that is already
-      // positive grows past 360.
-      if (fAlwaysPositiv)
+      // Adding 360 moves negative angles into the positive range.
+      if (fAlwaysPositiv && value < 0)
         value += 360;
 
       return String.Format("{0:F" + precision.ToString() + "}", value);
@@ -77,7 +76,7 @@ namespace SoldeVex.Mathematics
     public static string GradToGMS(double value, int precision = 2, bool fAlwaysPositiv = false, bool fLeadingZeros = true)
     {
       // fAlwaysPositiv: negative Längen-/Breitenangaben durch +360 Grad in den positiven Bereich verschieben.
-      if (fAlwaysPositiv)
+      if (fAlwaysPositiv && value < 0)
         value += 360;
       // Ganzzahlige Dezimalgradanteil.
       int intValue = (int)value;

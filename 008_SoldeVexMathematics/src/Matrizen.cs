@@ -6,17 +6,21 @@ namespace SoldeVex.Mathematics
     {
 
         /// <summary>
-        /// The body is an unconditional return of null, so callers always get null whatever the
-        /// inputs.
+        /// The product of the m by n matrix A and the n by k matrix B.
         /// </summary>
         public static double[,] Multiply(double[,] A, double[,] B, int m, int n, int k)
         {
-            return null;
+            double[,] Q = new double[m, k];
+            for (int i = 0; i < m; i++)
+                for (int j = 0; j < k; j++)
+                    for (int l = 0; l < n; l++)
+                        Q[i, j] += A[i, l] * B[l, j];
+            return Q;
         }
 
         public static double[,] Multiply(double[,] A, double[,] B, int n)
         {
-            return null;
+            return Multiply(A, B, n, n, n);
         }
 
         /// <summary>
@@ -37,7 +41,7 @@ namespace SoldeVex.Mathematics
         }
 
         /// <summary>
-        /// P is never read, so the result matches the unweighted overload.
+        /// Weighted AᵀPY, P holding one weight per row of A.
         /// </summary>
         public static double[] Multiply(double[,] A, double[] P, double[] Y, int n, int m)
         {
@@ -46,7 +50,7 @@ namespace SoldeVex.Mathematics
             {
                 double sum = 0;
                 for (int k = 0; k < m; k++)
-                    sum += A[k, j] * Y[k];
+                    sum += A[k, j] * P[k] * Y[k];
                 Q[j] = sum;
             }
             return Q;
@@ -379,6 +383,8 @@ namespace SoldeVex.Mathematics
                 int il_ = ig2;
                 ig1 = ig1 - j;
                 for (int i = 1; i <= ig2; i++)
+                    hv[i] = mat[ig1 + i] / mat[ig1];
+                for (int i = 1; i <= ig2; i++)
                 {
                     int ik = ig1 + i;
                     int il2 = ik + ig2;
@@ -391,11 +397,11 @@ namespace SoldeVex.Mathematics
                         else
                             il2 += il_ - l;
                     }
-                    mat[ig1] = 1.0 / (mat[ig1] * mat[ig1]);
-
-                    for (int l = 1; l <= ig2; l++)
-                        mat[ig1] -= hv[l] * mat[ig1 + l];
                 }
+                mat[ig1] = 1.0 / (mat[ig1] * mat[ig1]);
+
+                for (int l = 1; l <= ig2; l++)
+                    mat[ig1] -= hv[l] * mat[ig1 + l];
             }
 
             for (int j = ib + 1, l = 2; j <= iu; j++)
@@ -411,6 +417,7 @@ namespace SoldeVex.Mathematics
                     int ik = ig1 + i;
                     int il2 = ik + ig2;
                     int ii = 0;
+                    mat[ik] = 0.0;
 
                     for (int m = 1; m <= ic; m++)
                     {
@@ -421,14 +428,15 @@ namespace SoldeVex.Mathematics
                         }
                         else
                         {
+                            // Rows from the (l-1)-th below on are the shorter last rows.
                             il2 += ic - ii;
-                            if (i >= l)
+                            if (m + 2 >= l)
                                 ii++;
                         }
                     }
                 }
                 mat[ig1] = 1.0 / (mat[ig1] * mat[ig1]);
-                for (int m = 1; m < ig2; m++)
+                for (int m = 1; m <= ig2; m++)
                     mat[ig1] -= hv[m] * mat[ig1 + m];
             }
 
