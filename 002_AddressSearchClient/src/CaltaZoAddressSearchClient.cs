@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using SoldeVex.Utility;
 using SoldeVex.Mathematics;
 using SoldeVex.CaltaZo;
 
