@@ -12,7 +12,7 @@ using SoldeVex.Windows.Utilities;
 
 namespace CaltaZo
 {
-  public class MainForm : Form, IGpsElementServer
+  public partial class MainForm : Form, IGpsElementServer
   {
     private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -42,7 +42,7 @@ namespace CaltaZo
 
       Canvas = new MapCanvas { Dock = DockStyle.Fill, BackColor = Color.White };
       Canvas.Paint += OnCanvasPaint;
-      Canvas.Resize += (s, e) => { if (m_editor != null) m_editor.CanvasSize = Canvas.ClientSize; };
+      Canvas.Resize += (s, e) => { if (m_editor != null) m_editor.CanvasSize = Canvas.ClientSize; RequestBackground(); };
       ProfilePanel = new MapCanvas { Dock = DockStyle.Fill, BackColor = Color.WhiteSmoke };
       ProfilePanel.Paint += OnProfilePaint;
       Panel profileArea = new Panel { Dock = DockStyle.Bottom, Height = 160 };
@@ -54,7 +54,10 @@ namespace CaltaZo
       Controls.AddRange(new Control[] { Canvas, profileArea, statusStrip, m_menuStrip });
       MainMenuStrip = m_menuStrip;
 
-      LoadClients();
+      List<Type> pluginTypes = PluginTypes();
+      LoadClients(pluginTypes);
+      LoadBackgroundProviders(pluginTypes);
+      LoadDatabaseLinks(pluginTypes);
     }
 
     public MapCanvas Canvas { get; private set; }
@@ -70,33 +73,39 @@ namespace CaltaZo
 
     #region Element clients
 
-    private void LoadClients()
+    /// <summary>
+    /// The public classes in the DLLs beside the program.
+    /// </summary>
+    private static List<Type> PluginTypes()
     {
-      string directory = AppDomain.CurrentDomain.BaseDirectory;
-      foreach (string dll in Directory.GetFiles(directory, "*.dll").OrderBy(f => f))
+      var types = new List<Type>();
+      foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll").OrderBy(f => f))
       {
-        Type[] types;
         try {
-          types = Assembly.LoadFrom(dll).GetExportedTypes();
+          types.AddRange(Assembly.LoadFrom(dll).GetExportedTypes().Where(t => t.IsClass && !t.IsAbstract));
         } catch (Exception ex) {
           log.Debug(dll, ex);
-          continue;
         }
-        foreach (Type type in types.Where(t => t.IsClass && !t.IsAbstract && typeof(IGpsElementClient).IsAssignableFrom(t)))
+      }
+      return types;
+    }
+
+    private void LoadClients(List<Type> pluginTypes)
+    {
+      foreach (Type type in pluginTypes.Where(t => typeof(IGpsElementClient).IsAssignableFrom(t)))
+      {
+        IGpsElementClient client = (IGpsElementClient)Activator.CreateInstance(type);
+        if (!client.Inititialize(this))
+          continue;
+        m_clients.Add(client);
+        bool fAddToMainMenu = true;
+        ToolStripMenuItem menu = (client is IGpsElementClient2) ? ((IGpsElementClient2)client).GetToolStripMenu(ref fAddToMainMenu) : ToToolStrip(client.GetMenu(ref fAddToMainMenu));
+        if (menu != null)
         {
-          IGpsElementClient client = (IGpsElementClient)Activator.CreateInstance(type);
-          if (!client.Inititialize(this))
-            continue;
-          m_clients.Add(client);
-          bool fAddToMainMenu = true;
-          ToolStripMenuItem menu = (client is IGpsElementClient2) ? ((IGpsElementClient2)client).GetToolStripMenu(ref fAddToMainMenu) : ToToolStrip(client.GetMenu(ref fAddToMainMenu));
-          if (menu != null)
-          {
-            if (fAddToMainMenu)
-              m_menuStrip.Items.Add(menu);
-            else
-              m_menuPlugins.DropDownItems.Add(menu);
-          }
+          if (fAddToMainMenu)
+            m_menuStrip.Items.Add(menu);
+          else
+            m_menuPlugins.DropDownItems.Add(menu);
         }
       }
     }
@@ -159,6 +168,7 @@ namespace CaltaZo
       editor.CanvasSize = Canvas.ClientSize;
       editor.RedrawRequested += (s, e) => Canvas.Invalidate();
       editor.ProfilesRefreshRequested += (s, e) => RefreshProfiles();
+      editor.BackgroundRefreshRequested += (s, e) => RequestBackground();
       m_editor = editor;
       FitExtent();
       int taken = clientData.Count(data => m_clients.Any(c => c.OnReadData(editor, data.Key, data.Value)));
@@ -167,6 +177,7 @@ namespace CaltaZo
       if (m_trackSelect.Items.Count > 0)
         m_trackSelect.SelectedIndex = 0;
       RefreshProfiles();
+      RequestBackground();
       Canvas.Invalidate();
       SetStatusBarText(String.Format("{0} Wegpunkte, {1} Tracks", editor.Waypoints.Count, editor.Tracks.Count));
       return taken;
@@ -249,6 +260,7 @@ namespace CaltaZo
       GpsPaintManager paintManager = new GpsPaintManager(e.Graphics);
       foreach (IGpsElementClient client in m_clients)
         client.OnPaint(paintManager, true);
+      PaintBackground(e.Graphics);
       if (m_editor != null)
       {
         foreach (GpsTrack track in m_editor.Tracks)

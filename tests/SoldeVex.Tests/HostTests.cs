@@ -21,9 +21,18 @@ namespace SoldeVex.Tests
     public static MainForm Host(string gpx = Gpx, string crsName = "UTM")
     {
       MainForm host = new MainForm(crsName);
+      host.Show();
       if (gpx != null)
         host.OpenGpx(gpx);
       return host;
+    }
+
+    public static int Count(GpsTrack track)
+    {
+      int count = 0;
+      for (GpsPoint p = track.FirstTrackpoint; p != null; p = p.Next)
+        count++;
+      return count;
     }
 
     public static ToolStripMenuItem Opened(MainForm host, params string[] names)
