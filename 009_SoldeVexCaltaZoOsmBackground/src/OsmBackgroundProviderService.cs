@@ -10,7 +10,6 @@ using System.Threading;
 
 using log4net;
 
-using SoldeVex.CaltaZo.BackgroundProviders;
 using SoldeVex.Utilities;
 using SoldeVex.Mathematics;
 

@@ -30,6 +30,7 @@ namespace CaltaZo
     /// </summary>
     public Image BackgroundImage { get; private set; }
     public string[] CopyrightLines { get; private set; } = new string[0];
+    public string BackgroundResponse { get; private set; }
     public string ToolTipText { get { return m_toolTip.GetToolTip(Canvas); } }
     public string PrintFile { get { return Path.Combine(Path.GetTempPath(), "CaltaZo-Druck.png"); } }
     public event EventHandler BackgroundImageArrived;
@@ -232,6 +233,7 @@ namespace CaltaZo
       if (!(userdata is int) || (int)userdata != m_requestNumber)
         return;
       BackgroundImage = image;
+      BackgroundResponse = xmlDocument;
       CopyrightLines = new string[0];
       if (!String.IsNullOrEmpty(xmlDocument))
       {

@@ -43,6 +43,46 @@ namespace SoldeVex.Tests
       return messages;
     }
 
+    /// <summary>
+    /// Lets the window's messages through until condition holds or the time is up.
+    /// </summary>
+    public static bool WaitFor(Func<bool> condition, int seconds = 20)
+    {
+      DateTime end = DateTime.Now.AddSeconds(seconds);
+      while (!condition() && DateTime.Now < end)
+      {
+        Application.DoEvents();
+        System.Threading.Thread.Sleep(20);
+      }
+      return condition();
+    }
+
+    /// <summary>
+    /// A folder of this repository (stubs/osm, ...), found above the test's folder.
+    /// </summary>
+    public static string Repo(string folder)
+    {
+      string dir = AppDomain.CurrentDomain.BaseDirectory;
+      while (!System.IO.File.Exists(System.IO.Path.Combine(dir, "SoldeVex.sln")))
+        dir = System.IO.Path.GetDirectoryName(dir.TrimEnd('/'));
+      return System.IO.Path.Combine(dir, folder);
+    }
+
+    /// <summary>
+    /// The environment the start script sets for the OSM stand-in: CALTAZO_OSM_PATH, its bin on
+    /// PATH and TEMP ending in "/".
+    /// </summary>
+    public static void OsmEnvironment()
+    {
+      Environment.SetEnvironmentVariable("CALTAZO_OSM_PATH", Repo("stubs/osm"));
+      string path = Environment.GetEnvironmentVariable("PATH");
+      if (!path.Contains(Repo("stubs/osm/bin")))
+        Environment.SetEnvironmentVariable("PATH", Repo("stubs/osm/bin") + ":" + path);
+      System.IO.Directory.CreateDirectory("/tmp/caltazo-tests/");
+      Environment.SetEnvironmentVariable("TEMP", "/tmp/caltazo-tests/");
+      System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
+    }
+
     public static ToolStripMenuItem MenuItem(ToolStrip strip, params string[] names)
     {
       ToolStripItemCollection items = strip.Items;
