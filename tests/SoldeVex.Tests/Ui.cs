@@ -15,7 +15,7 @@ namespace SoldeVex.Tests
   /// </summary>
   public static class Ui
   {
-    public static List<string> Run(Action action, Action<Form> handler = null)
+    public static List<string> Run(Action action, Action<Form> handler = null, string answer = null)
     {
       var messages = new List<string>();
       var seen = new HashSet<Form>();
@@ -29,7 +29,11 @@ namespace SoldeVex.Tests
             if (text != null)
             {
               messages.Add((string)text.GetValue(form));
-              form.Close();
+              Button button = form.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == answer);
+              if (button != null)
+                button.PerformClick();
+              else
+                form.Close();
             }
             else if (handler != null)
               handler(form);

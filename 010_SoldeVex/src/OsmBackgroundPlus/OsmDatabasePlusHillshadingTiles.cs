@@ -246,6 +246,7 @@ namespace SoldeVex.OsmBackgroundPlus
       // TemporaryOwner wird benutzt, damit die MessageBox vom InvokeThreadHandler aus aufgerufen wird!
       DialogResult result = System.Windows.Forms.MessageBox.Show(new TemporaryOwner(hwnd), "Die Anzeige von Texten kann vorübergehend ausgeschaltet werden. Sollen Texte angezeigt werden?", "Anzeige von Texten", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
       m_fTexteAnzeigen = (result == System.Windows.Forms.DialogResult.Yes);
+      m_dtmLastChanges = DateTime.Now;
       return null;
 		}
 		#endregion
