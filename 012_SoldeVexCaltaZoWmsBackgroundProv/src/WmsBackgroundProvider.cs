@@ -120,10 +120,8 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
             string result;
             try
             {
-                // A fresh instance on each call, independent of the one created in the
-                // constructor.
-                WmsBackgroundProviderServices servers = new WmsBackgroundProviderServices();
-                result = servers.WmsBackgroundProviderGpsInitializeCall(hwnd);
+                // The choice goes to the services object that the images are requested from.
+                result = m_wmsBackgroundProviderServices.WmsBackgroundProviderGpsInitializeCall(hwnd);
             }
             catch (Exception e)
             {

@@ -5,15 +5,11 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using SoldeVex.Text;
 
 using SoldeVex.Utilities;
 
-using SoldeVex.Maps;
-using SoldeVex.CaltaZo.PluginInterface;
 using SoldeVex.Windows.Utilities;
 
-using SoldeVex.Maps.Geodezie;
 
 using log4net;
 

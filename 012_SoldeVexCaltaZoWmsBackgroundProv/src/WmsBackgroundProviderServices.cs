@@ -955,8 +955,9 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 				if (wmsCapExts.Count > 0)
 				{
 					log.Info("WmsBackgroundProviderServices " + wmsCapExts[0].KandCap.registryName + " ausgewählt");
-					// The automatically found service is kept for later calls.
+					// The automatically found service is kept for later calls, in the host's coordinate system.
 					this.m_currentWMS = wmsCapExts[0];
+					this.m_currentWMS.SetCoordinateSystemName(this.m_crsName);
 					return this.ComputeWmsMapImage(wmsCapExts[0], canvasWidth, canvasHeight, utmNorth, utmWest, utmSouth, utmEast);
 				}
 				string msg = MethodBase.GetCurrentMethod().Name + ": SearchRequestedWMSandLayer returns no results!";
@@ -1270,12 +1271,11 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 				//search intersection layer
 				foreach (WmsBackgroundProviderCapabilityLayer layer in wmsBackgroundProviderCapabilityLayerQuerySectionList)
 				{
-					// The decimal point is swapped for a comma before parsing, so these parses
-					// depend on a current culture whose decimal separator is a comma.
-					double currLowerLeftLon = double.Parse(layer.latLonBbox.minx.Replace(".", ","));
-					double currLowerLeftLat = double.Parse(layer.latLonBbox.miny.Replace(".", ","));
-					double currUpperRightLon = double.Parse(layer.latLonBbox.maxx.Replace(".", ","));
-					double currUpperRightLat = double.Parse(layer.latLonBbox.maxy.Replace(".", ","));
+					// The capabilities write numbers with a decimal point, read the same in every culture.
+					double currLowerLeftLon = double.Parse(layer.latLonBbox.minx, CultureInfo.InvariantCulture);
+					double currLowerLeftLat = double.Parse(layer.latLonBbox.miny, CultureInfo.InvariantCulture);
+					double currUpperRightLon = double.Parse(layer.latLonBbox.maxx, CultureInfo.InvariantCulture);
+					double currUpperRightLat = double.Parse(layer.latLonBbox.maxy, CultureInfo.InvariantCulture);
 
 					// Each branch skips a layer whose box reaches over one corner of the request;
 					// the skipped layers stay in the list, while layers added to tList are removed
@@ -1317,8 +1317,8 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 						WmsBackgroundProviderCapabilityLayer layer = wmsBackgroundProviderCapabilityLayerQuerySectionList[i];
 						// The request value is the diagonal of one pixel in map units, e.g. 2 by 2
 						// units per pixel gives about 2.83.
-						if (formWidthAndHeigth < Convert.ToDouble(layer.scaleHint.minScale.Replace(".", ","))
-								|| formWidthAndHeigth > Convert.ToDouble(layer.scaleHint.maxScale.Replace(".", ",")))
+						if (formWidthAndHeigth < Convert.ToDouble(layer.scaleHint.minScale, CultureInfo.InvariantCulture)
+								|| formWidthAndHeigth > Convert.ToDouble(layer.scaleHint.maxScale, CultureInfo.InvariantCulture))
 							wmsBackgroundProviderCapabilityLayerQuerySectionList.Remove(layer);
 					}
 				}

@@ -13,6 +13,11 @@ namespace MapServer
   {
     private static readonly string[] s_layers = { "strassen", "gewaesser", "orte" };
 
+    /// <summary>
+    /// The query of the last GetMap request.
+    /// </summary>
+    public static string LastGetMap;
+
     public static void Answer(HttpListenerContext context)
     {
       var query = context.Request.QueryString;
@@ -22,10 +27,12 @@ namespace MapServer
         Send(context, Capabilities(context.Request.Url.GetLeftPart(UriPartial.Path)), "application/vnd.ogc.wms_xml");
       else if (request == "GetMap")
       {
+        LastGetMap = context.Request.Url.Query;
         string[] layers = (param("LAYERS") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
         string unknown = layers.FirstOrDefault(l => !s_layers.Contains(l));
         if (unknown != null)
         {
+          context.Response.StatusCode = 400;
           Send(context, "<?xml version=\"1.0\"?><ServiceExceptionReport version=\"1.1.1\"><ServiceException code=\"LayerNotDefined\">Unbekannte Ebene: " + unknown + "</ServiceException></ServiceExceptionReport>", "application/vnd.ogc.se_xml");
           return;
         }

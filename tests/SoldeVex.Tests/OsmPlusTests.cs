@@ -79,19 +79,24 @@ namespace SoldeVex.Tests
     {
       MainForm host = HostWithOsmPlus();
       Environment.SetEnvironmentVariable("CALTAZO_RENDER_DELAY", "30");
+      var before = Renderers();
       host.RequestBackground();
-      Assert.True(Ui.WaitFor(() => Renderers() == 2, 10));
+      Assert.True(Ui.WaitFor(() => Renderers().Except(before).Count() == 2, 10));
+      var started = Renderers().Except(before).ToList();
       host.ReleaseBackgroundProvider();
-      Assert.True(Ui.WaitFor(() => Renderers() == 0, 10));
+      Assert.True(Ui.WaitFor(() => !Renderers().Intersect(started).Any(), 10));
     }
 
-    private static int Renderers()
+    /// <summary>
+    /// The processes running the renderer script.
+    /// </summary>
+    private static string[] Renderers()
     {
-      return Directory.GetDirectories("/proc").Count(d =>
+      return Directory.GetDirectories("/proc").Where(d =>
       {
         try { return File.ReadAllText(Path.Combine(d, "cmdline")).Contains("generate_caltazo_image.py"); }
         catch { return false; }
-      });
+      }).ToArray();
     }
 
     /// <summary>

@@ -19,10 +19,15 @@ namespace SoldeVex.Tests
     {
       var messages = new List<string>();
       var seen = new HashSet<Form>();
+      DateTime end = DateTime.Now.AddSeconds(30);
       using (Timer timer = new Timer { Interval = 50 })
       {
         timer.Tick += (s, e) =>
         {
+          // A dialog still open after 30 s ends the run instead of hanging it.
+          if (DateTime.Now > end)
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+              form.DialogResult = DialogResult.Abort;
           foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && seen.Add(f)).ToList())
           {
             FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
