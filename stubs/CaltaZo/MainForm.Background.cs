@@ -11,6 +11,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml;
+using SoldeVex.Utilities;
 
 namespace CaltaZo
 {
@@ -123,8 +124,7 @@ namespace CaltaZo
       BackgroundImage = null;
       CopyrightLines = new string[0];
       bool fChanges = true.Equals(CallLate(provider, "IGpsBackgroundProviderAdditionalData", "GpsPendingChanges"));
-      bool fAutoSave = true.Equals(CallLate(provider, "IGpsBackgroundProviderAutoSave", "GpsPendingAutoSave")) ||
-                       true.Equals(provider.GetType().GetProperty("GpsPendingAutoSave")?.GetValue(provider, null));
+      bool fAutoSave = true.Equals(CallLate(provider, "IGpsBackgroundProviderAutoSave", "GpsPendingAutoSave"));
       if (fChanges || fAutoSave)
         m_registryEntry.SetValue(@"Background\" + GuidOf(provider.GetType()), (string)CallLate(provider, "IGpsBackgroundProviderAdditionalData", "GpsInitialXmlData"));
       else
@@ -201,10 +201,9 @@ namespace CaltaZo
       object zone;
       double[] e = Extent(out zone);
       object[] userdata = m_printRequest = new object[2];
-      object rc = CallLate(m_provider, "IGpsBackgroundProviderPrintAware", "GpsGetPrinterBitmap", "", userdata, Hwnd, Canvas.ClientSize.Width, Canvas.ClientSize.Height, zone ?? 0, e[0], e[1], e[2], e[3]);
-      string[] messages = (string[])rc.GetType().GetProperty("Messages").GetValue(rc, null);
-      if (rc.GetType().GetProperty("Code").GetValue(rc, null).ToString() != "OK")
-        SetStatusBarText("Drucken: " + String.Join(" ", messages));
+      ReturnCode rc = (ReturnCode)CallLate(m_provider, "IGpsBackgroundProviderPrintAware", "GpsGetPrinterBitmap", "", userdata, Hwnd, Canvas.ClientSize.Width, Canvas.ClientSize.Height, zone ?? 0, e[0], e[1], e[2], e[3]);
+      if (rc.Code != ReturnCode.retCodes.OK)
+        SetStatusBarText("Drucken: " + String.Join(" ", rc.Messages));
       else if (userdata[1] is Image)
         SavePrint((Image)userdata[1]);
     }

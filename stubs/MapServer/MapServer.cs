@@ -27,7 +27,7 @@ namespace MapServer
       {
         m_listener.Start();
       }
-      catch (HttpListenerException)
+      catch (Exception)
       {
         return false;
       }

@@ -67,12 +67,13 @@ namespace SoldeVex.Tests
       string osmFile = System.Xml.Linq.XElement.Parse(host.BackgroundResponse).Element("OsmFile").Value;
       Assert.Contains(style, osmFile);
       if (layer == "TEXT")
+        // Text is drawn on a ground that turns transparent.
+        Assert.Equal(0, ((Bitmap)host.BackgroundImage).GetPixel(1, 1).A);
+      if (style.EndsWith("region_text.xml"))
       {
-        // The text styles say text_status "off": a copy saying "on" is rendered, on a ground that
-        // turns transparent.
+        // That style says text_status "off": a copy saying "on" is rendered.
         Assert.Equal(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Path.GetDirectoryName(osmFile));
         Assert.Contains("<!ENTITY text_status \"on\">", File.ReadAllText(osmFile));
-        Assert.Equal(0, ((Bitmap)host.BackgroundImage).GetPixel(1, 1).A);
       }
       host.ReleaseBackgroundProvider();
     }

@@ -21,7 +21,7 @@ namespace SoldeVex.Tests
 
     public TileServerTests()
     {
-      new MapServer.MapServer(8480).Start();
+      Ui.MapServerRunning();
       Directory.CreateDirectory("/tmp/caltazo/srtm");
       Environment.SetEnvironmentVariable("CALTAZO_SRTM_CACHE", "/tmp/caltazo/srtm");
     }

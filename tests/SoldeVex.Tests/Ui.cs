@@ -77,6 +77,16 @@ namespace SoldeVex.Tests
       return System.IO.Path.Combine(dir, folder);
     }
 
+    private static readonly Lazy<bool> s_mapServer = new Lazy<bool>(() => new MapServer.MapServer(8480).Start());
+
+    /// <summary>
+    /// The map server stand-in on port 8480, started once, as the start script does.
+    /// </summary>
+    public static void MapServerRunning()
+    {
+      Assert.True(s_mapServer.Value || new System.Net.Sockets.TcpClient("127.0.0.1", 8480).Connected);
+    }
+
     /// <summary>
     /// The environment the start script sets for the OSM stand-in: CALTAZO_OSM_PATH, its bin on
     /// PATH and TEMP ending in "/".

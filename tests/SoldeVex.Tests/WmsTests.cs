@@ -21,7 +21,7 @@ namespace SoldeVex.Tests
 
     public WmsTests()
     {
-      new MapServer.MapServer(8480).Start();
+      Ui.MapServerRunning();
       var services = new RegistryEntry(@"WmsBackgroundProvider\WebMapService");
       foreach (string name in new RegistryEntry("WmsBackgroundProvider").GetSubValueList("WebMapService", new string[0]))
         new WmsBackgroundProviderServices().WmsBackgroundProviderUnregisterWms(name);
