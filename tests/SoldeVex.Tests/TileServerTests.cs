@@ -83,7 +83,7 @@ namespace SoldeVex.Tests
       Bitmap shaded = (Bitmap)Refresh(host, "<TileServer online=\"true\"><maps>1,8080</maps></TileServer>");
       Assert.True(shaded.GetPixel(100, 100).GetBrightness() < plain.GetBrightness());
       Assert.Contains("Höhen: NASA SRTM, PD License", host.CopyrightLines);
-      Assert.Contains("Schummerung", host.ToolTipText.Length > 0 ? (string)MainForm.CallLate(host.BackgroundProvider, "IGpsProgramInformation", "GpsXmlData") : "");
+      Assert.Contains("<line>Schummerung</line>", (string)MainForm.CallLate(host.BackgroundProvider, "IGpsProgramInformation", "GpsXmlData"));
       host.ReleaseBackgroundProvider();
     }
 

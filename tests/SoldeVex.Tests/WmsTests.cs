@@ -22,7 +22,6 @@ namespace SoldeVex.Tests
     public WmsTests()
     {
       Ui.MapServerRunning();
-      var services = new RegistryEntry(@"WmsBackgroundProvider\WebMapService");
       foreach (string name in new RegistryEntry("WmsBackgroundProvider").GetSubValueList("WebMapService", new string[0]))
         new WmsBackgroundProviderServices().WmsBackgroundProviderUnregisterWms(name);
       var registry = new RegistryEntry("CaltaZo");
@@ -269,7 +268,7 @@ namespace SoldeVex.Tests
       Choose(host, "Testdienst");
       string initial = (string)MainForm.CallLate(host.BackgroundProvider, "IGpsBackgroundProviderAdditionalData", "GpsInitialXmlData");
       Assert.Contains("<WMS name=\"Testdienst\"", initial);
-      Assert.Contains("Typ: WMS", host.ToolTipText.Length > 0 ? host.ToolTipText : (string)MainForm.CallLate(host.BackgroundProvider, "IGpsProgramInformation", "GpsXmlData"));
+      Assert.Contains("Typ: WMS", host.ToolTipText);
       host.ReleaseBackgroundProvider();
       Assert.Equal(initial, host.GpsRegistryEntry.GetValue(@"Background\" + NcGuid, null));
 
