@@ -317,9 +317,11 @@ namespace SoldeVex.CaltaZo.OsmBackground
                     if (Directory.Exists(dirOsmMapnik))
                     {
                         // Text layers use files ending in _text.xml. The GRUNDRISS pattern
-                        // osm-imposm3*.xml also matches those text files.
+                        // osm-imposm3*.xml also matches those text files; sorted by name as
+                        // Windows lists them, each map style comes before its _text twin.
                         string imposmPattern = (renderText ? "osm-imposm3*_text.xml" : (renderGrundriss ? "osm-imposm3*.xml" : null));
                         string[] files = (imposmPattern == null ? null : Directory.GetFiles(dirOsmMapnik, imposmPattern));
+                        if (files != null) Array.Sort(files, StringComparer.OrdinalIgnoreCase);
                         if (files != null && 0 < files.Length)
                         {
                             // A piece that does not parse stays 0. Fewer than four pieces throw an

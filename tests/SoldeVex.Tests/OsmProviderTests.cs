@@ -53,7 +53,7 @@ namespace SoldeVex.Tests
     }
 
     [Theory]
-    [InlineData("GRUNDRISS", 10000, "osm-imposm3-city")]
+    [InlineData("GRUNDRISS", 10000, "osm-imposm3-city.xml")]
     [InlineData("TEXT", 10000, "osm-imposm3-city_text.xml")]
     [InlineData("TEXT", 100000, "osm-imposm3-region_text.xml")]
     public void LayerChoosesTheImposmStyleByScale(string layer, int scale, string style)
