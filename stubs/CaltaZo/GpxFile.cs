@@ -65,8 +65,8 @@ namespace CaltaZo
 
     public static string Write(GpsDataEditor editor, IEnumerable<KeyValuePair<string, string>> clientData)
     {
-      StringBuilder sb = new StringBuilder();
-      using (XmlWriter w = XmlWriter.Create(new StringWriter(sb), new XmlWriterSettings { Indent = true }))
+      MemoryStream stream = new MemoryStream();
+      using (XmlWriter w = XmlWriter.Create(stream, new XmlWriterSettings { Indent = true, Encoding = new UTF8Encoding(false) }))
       {
         w.WriteStartElement("gpx", Namespace);
         w.WriteAttributeString("version", "1.1");
@@ -109,7 +109,7 @@ namespace CaltaZo
         w.WriteEndElement();
         w.WriteEndElement();
       }
-      return sb.ToString();
+      return Encoding.UTF8.GetString(stream.ToArray());
     }
 
     private static T Point<T>(GpsDataEditor editor, XmlNode node) where T : GpsPoint, new()
