@@ -321,9 +321,9 @@ namespace SoldeVex.CaltaZo.OsmBackground
                         // Windows lists them, each map style comes before its _text twin.
                         string imposmPattern = (renderText ? "osm-imposm3*_text.xml" : (renderGrundriss ? "osm-imposm3*.xml" : null));
                         string[] files = (imposmPattern == null ? null : Directory.GetFiles(dirOsmMapnik, imposmPattern));
-                        if (files != null) Array.Sort(files, StringComparer.OrdinalIgnoreCase);
                         if (files != null && 0 < files.Length)
                         {
+                            Array.Sort(files, StringComparer.OrdinalIgnoreCase);
                             // A piece that does not parse stays 0. Fewer than four pieces throw an
                             // index error here, which the outer catch turns into {ReturnCode}.
                             string[] doubleVals = requestBBox.Split(',');
