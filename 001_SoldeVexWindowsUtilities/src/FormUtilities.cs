@@ -113,27 +113,30 @@ namespace SoldeVex.Windows.Utilities
     }
 
     /// <summary>
-    /// Keeps reopening the dialog while ShowDialog throws, retrying with the starting font rounded
-    /// to a whole point size, for example 9.75 becomes 10. Returns null when the user cancels.
+    /// When ShowDialog throws, reopens the dialog once with the starting font rounded to a whole
+    /// point size, for example 9.75 becomes 10. Returns null when the user cancels, or when the
+    /// dialog fails again or had no starting font to round.
     /// </summary>
     public static Font GetFont(IWin32Window win32Window, Font font)
     {
-      FontDialog fontDlg = new FontDialog();
-      if (font != null) fontDlg.Font = font;
-      while (true) {
-        try {
-          if (fontDlg.ShowDialog(win32Window) == DialogResult.OK) return fontDlg.Font;
-        } 
-        catch {
-          // With a null starting font nothing changes between attempts, so the loop keeps retrying
-          // with the same dialog.
-          if (font != null) {
-            int newSize = (int)Math.Round(font.Size, 0);
-            fontDlg.Font = new Font(font.Name, newSize);
+      using (FontDialog fontDlg = new FontDialog()) {
+        if (font != null) fontDlg.Font = font;
+        while (true) {
+          try {
+            if (fontDlg.ShowDialog(win32Window) == DialogResult.OK) return fontDlg.Font;
+          } 
+          catch {
+            // Without a starting font nothing changes between attempts, and the rounded font is
+            // tried once only, so the loop ends.
+            if (font != null) {
+              int newSize = (int)Math.Round(font.Size, 0);
+              fontDlg.Font = new Font(font.Name, newSize);
+              font = null;
+              continue;
+            }
           }
-          continue;
+          break;
         }
-        break;
       }
       return null;
     }
@@ -262,9 +265,9 @@ namespace SoldeVex.Windows.Utilities
 
     public static DateTime? DateTimeDialog(Form parentForm, DateTime? dtmOnStartUp, string hintText)
     {
-      var dlg = new DlgDateTime(dtmOnStartUp, hintText);
-      if (dlg.ShowDialog(parentForm) == DialogResult.OK)
-        return dlg.DateTime;
+      using (var dlg = new DlgDateTime(dtmOnStartUp, hintText))
+        if (dlg.ShowDialog(parentForm) == DialogResult.OK)
+          return dlg.DateTime;
       return null;
     }
 

@@ -51,8 +51,9 @@ namespace SoldeVex.Windows.Utilities
           // A radioCheck column stores a null comparer and never sorts on click.
           case "radioCheck": break;
           }
-          // Comparers are keyed by header text, so two columns with the same text make Add throw.
-          m_hashtable.Add(c.Text, comparer);
+          // Comparers are keyed by header text, so of two columns with the same text the later
+          // one's comparer serves both.
+          m_hashtable[c.Text] = comparer;
         }
       }
     }
@@ -183,8 +184,8 @@ namespace SoldeVex.Windows.Utilities
         if (ty=="-" || !Str.IsValid(ty))
           return (m_sortOrder == SortOrder.Ascending) ? 1 : -1;
         if (m_sortOrder == SortOrder.Ascending)
-          return Convert.ToInt32(((ListViewItem)x).SubItems[m_column].Text) - Convert.ToInt32(((ListViewItem)y).SubItems[m_column].Text);
-        return Convert.ToInt32(((ListViewItem)y).SubItems[m_column].Text) - Convert.ToInt32(((ListViewItem)x).SubItems[m_column].Text);
+          return Convert.ToInt32(((ListViewItem)x).SubItems[m_column].Text).CompareTo(Convert.ToInt32(((ListViewItem)y).SubItems[m_column].Text));
+        return Convert.ToInt32(((ListViewItem)y).SubItems[m_column].Text).CompareTo(Convert.ToInt32(((ListViewItem)x).SubItems[m_column].Text));
 			}
 			catch {
 				return 0; 

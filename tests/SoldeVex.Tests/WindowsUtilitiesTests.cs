@@ -16,6 +16,11 @@ namespace SoldeVex.Tests
 
   public class UtilitiesTests
   {
+    private class NoWindow : IWin32Window
+    {
+      public IntPtr Handle { get { throw new InvalidOperationException(); } }
+    }
+
     [Fact]
     public void StrRules()
     {
@@ -79,6 +84,9 @@ namespace SoldeVex.Tests
       Assert.Equal(9.75f, font.Size);
       Assert.True(font.Bold && font.Italic);
       Assert.Null(FormUtilities.GetFont("Arial;9"));
+      // A font dialog that cannot open is retried once with the rounded font, then given up.
+      Assert.Null(FormUtilities.GetFont(new NoWindow(), new Font(FontFamily.GenericSansSerif, 9.75f)));
+      Assert.Null(FormUtilities.GetFont(new NoWindow(), null));
     }
   }
 
