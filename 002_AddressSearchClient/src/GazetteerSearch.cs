@@ -82,7 +82,7 @@ namespace AddressSearchClient
             {
                 try
                 {
-                    OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
+                    using OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
 
                     StringBuilder querysearch = new StringBuilder();
 
@@ -99,7 +99,7 @@ namespace AddressSearchClient
 
                     log.Debug(System.Reflection.MethodBase.GetCurrentMethod().Name + ": " + dbcmd.CommandText);
 
-                    OdbcDataReader reader = dbcmd.ExecuteReader();
+                    using OdbcDataReader reader = dbcmd.ExecuteReader();
 
                     // Cleared only after the query ran, so a failed query keeps the earlier
                     // results.
@@ -144,7 +144,7 @@ namespace AddressSearchClient
             {
                 try
                 {
-                    OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
+                    using OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
 
                     StringBuilder querysearch = new StringBuilder();
 
@@ -159,7 +159,7 @@ namespace AddressSearchClient
 
                     log.Debug(System.Reflection.MethodBase.GetCurrentMethod().Name + ": " + dbcmd.CommandText);
 
-                    OdbcDataReader reader = dbcmd.ExecuteReader();
+                    using OdbcDataReader reader = dbcmd.ExecuteReader();
 
                     this.m_pairsLocation.Clear();
 
@@ -202,7 +202,7 @@ namespace AddressSearchClient
             {
                 try
                 {
-                    OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
+                    using OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
 
                     StringBuilder querysearch = new StringBuilder();
 
@@ -223,7 +223,7 @@ namespace AddressSearchClient
 
                     log.Debug(System.Reflection.MethodBase.GetCurrentMethod().Name + ": " + dbcmd.CommandText);
 
-                    OdbcDataReader reader = dbcmd.ExecuteReader();
+                    using OdbcDataReader reader = dbcmd.ExecuteReader();
 
                     this.m_pairsLocation.Clear();
 
@@ -265,7 +265,7 @@ namespace AddressSearchClient
             {
                 try
                 {
-                    OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
+                    using OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
 
                     StringBuilder querysearch = new StringBuilder();
 
@@ -281,7 +281,7 @@ namespace AddressSearchClient
 
                     log.Debug(System.Reflection.MethodBase.GetCurrentMethod().Name + ": " + dbcmd.CommandText);
 
-                    OdbcDataReader reader = dbcmd.ExecuteReader();
+                    using OdbcDataReader reader = dbcmd.ExecuteReader();
 
                     this.m_pairsLocation.Clear();
 
@@ -324,7 +324,7 @@ namespace AddressSearchClient
             {
                 try
                 {
-                    OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
+                    using OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
 
                     StringBuilder querysearch = new StringBuilder();
 
@@ -337,7 +337,7 @@ namespace AddressSearchClient
                     dbcmd.CommandText = querysearch.ToString();
                     dbcmd.Parameters.AddWithValue("@name", streetname.Replace('*', '%'));
 
-                    OdbcDataReader reader = dbcmd.ExecuteReader();
+                    using OdbcDataReader reader = dbcmd.ExecuteReader();
 
                     this.m_pairsLocation.Clear();
 
@@ -378,7 +378,7 @@ namespace AddressSearchClient
             {
                 try
                 {
-                    OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
+                    using OdbcCommand dbcmd = this.m_dbconn.CreateCommand();
 
                     StringBuilder querysearch = new StringBuilder();
 
@@ -392,7 +392,7 @@ namespace AddressSearchClient
                     dbcmd.CommandText = querysearch.ToString();
                     dbcmd.Parameters.AddWithValue("@name", streetname);
 
-                    OdbcDataReader reader = dbcmd.ExecuteReader();
+                    using OdbcDataReader reader = dbcmd.ExecuteReader();
 
                     this.m_pairsLocation.Clear();
 

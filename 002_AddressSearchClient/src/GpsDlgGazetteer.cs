@@ -80,7 +80,7 @@ namespace AddressSearchClient
     // add a city with it's coordinates to the table
     private void button_search_Click(object sender, EventArgs e)
     {
-      bool     isTabPageCity = tabControl.SelectedIndex == 0;  // true => search for city, false => search for street
+      bool     isTabPageCity = tabControl.SelectedTab != tabPageStreet;  // true => search for city, false => search for street
       IGpsDataEditor gpsDataEditor = m_gpsElementServer.IGpsDataEditor;
       GazetteerSearch gazetteerSearch;
       string   name = textBoxName.Text;
@@ -168,7 +168,7 @@ namespace AddressSearchClient
     // add a city with it's coordinates to the table
     private void button_fuzzy_search_Click(object sender, EventArgs e)
     {
-      bool     isTabPageCity = tabControl.SelectedIndex == 0;  // true => search for city, false => search for street
+      bool     isTabPageCity = tabControl.SelectedTab != tabPageStreet;  // true => search for city, false => search for street
       IGpsDataEditor gpsDataEditor = m_gpsElementServer.IGpsDataEditor;
       GazetteerSearch gazetteerSearch;
       string   name = textBoxName.Text;
@@ -592,7 +592,7 @@ namespace AddressSearchClient
         m_gpsElementServer.SetStatusBarText("Results for search of '" + location.Name + "' - Refresh of Background requested! Please wait ...");
         gpsDataEditor.GpsCenterAt(location.Longitude, location.Latitude);
         int  scale;
-        if (tabControl.SelectedIndex == 0)
+        if (tabControl.SelectedTab != tabPageStreet)
         { // search for city -> search in city rectangle
           // Text that does not parse falls back to the startup default. No range check is made.
           if (!int.TryParse(textBoxScaleCity.Text, out scale))

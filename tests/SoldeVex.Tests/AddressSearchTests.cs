@@ -50,6 +50,21 @@ namespace SoldeVex.Tests
       Assert.Equal(new[] { "Neustadt|12.5|52.9", "Neustedt|12.6|53.0" }, Search(dialog, "Neustat", "button_fuzzy_search"));
       Assert.Empty(Search(dialog, ""));
       Assert.Equal("Results for search of '' - Number of places found: 0", host.StatusBarText);
+
+      // On the options tab, with no town chosen, both searches look for towns; a single town is
+      // centred at the town scale.
+      TabControl tabs = Find<TabControl>(dialog, "tabControl");
+      ListView towns = Find<ListView>(dialog, "listViewCity");
+      tabs.SelectedIndex = 1;
+      Find<TextBox>(dialog, "textBoxName").Text = "Neustat";
+      Find<Button>(dialog, "button_fuzzy_search").PerformClick();
+      Assert.Equal(2, towns.Items.Count);
+      towns.SelectedItems.Clear();
+      tabs.SelectedIndex = 1;
+      Find<TextBox>(dialog, "textBoxName").Text = "Pots*";
+      Find<Button>(dialog, "buttonSearch").PerformClick();
+      Assert.Equal("Potsdam", towns.Items.Cast<ListViewItem>().Single().Text);
+      Assert.Equal(int.Parse(Find<TextBox>(dialog, "textBoxScaleCity").Text), host.Editor.GpsScaleNumber);
       dialog.Close();
     }
 
