@@ -117,7 +117,7 @@ namespace SoldeVex.Mathematics
       else
       {
         dbAzimut = 0;
-        dbStrecke   = dbHoehe;
+        dbStrecke   = Math.Abs(dbHoehe);
       }
     }
 

@@ -87,16 +87,17 @@ namespace SoldeVex.Mathematics
       double nS = Math.Round(nD * 3600, precision);
       int nM = (int)(nS / 60);
 
-      // Carries a minute overflow into the degrees and wraps 360 back to 0.
+      // Carries a minute overflow into the degrees, away from zero, and wraps 360 back to 0.
       if (nM == 60)
       {
         nM = 0;
-        intValue++;
+        intValue += (value < 0) ? -1 : 1;
         if (intValue > 359)
           intValue -= 360;
       }
 
-      string pszRvalue = intValue.ToString() + "°";
+      // Between -1 and 0 the whole degrees are 0, so the sign is written on its own.
+      string pszRvalue = ((value < 0 && intValue == 0) ? "-" : "") + intValue.ToString() + "°";
 
       string pszValue = nM.ToString() + "'";
       if (fLeadingZeros && nM < 10)

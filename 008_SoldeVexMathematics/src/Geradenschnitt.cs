@@ -33,17 +33,26 @@ namespace SoldeVex.Mathematics
         double dy1 = m_line1[1].Y - m_line1[0].Y;
         double dx1 = m_line1[1].X - m_line1[0].X;
 
-        // Lines running parallel to X cannot be written as X = x0 + t·Y, so they are rejected.
-        if (Math.Abs(dy1) < 0.00000001) // If it's zero or close to
-          return false;
-
-        double tana = dx1 / dy1; // tan of the angle of first line
-
         double dy2 = m_line2[1].Y - m_line2[0].Y;
         double dx2 = m_line2[1].X - m_line2[0].X;
 
+        // A line of constant Y cannot be written as X = x0 + t·Y: it meets the other line where
+        // that one reaches its Y, and two such lines are parallel.
+        if (Math.Abs(dy1) < 0.00000001) // If it's zero or close to
+        {
+          if (Math.Abs(dy2) < 0.00000001)
+            return false;
+          m_results = new Coordinates(m_line1[0].Y, m_line2[0].X + dx2 / dy2 * (m_line1[0].Y - m_line2[0].Y));
+          return true;
+        }
+
+        double tana = dx1 / dy1; // tan of the angle of first line
+
         if (Math.Abs(dy2) < 0.00000001) // If it's zero or close to
-          return false;
+        {
+          m_results = new Coordinates(m_line2[0].Y, m_line1[0].X + tana * (m_line2[0].Y - m_line1[0].Y));
+          return true;
+        }
 
         double tanb = dx2 / dy2; // tan of the angle of second line
 

@@ -566,7 +566,7 @@ namespace SoldeVex.Mathematics
                 mat[ig2++] = 7;
                 mat[ig2++] = 65;
 
-                UdmInverse(mat, n, mat.Length);
+                UdmInverse(mat, n, n);
             }
             if (what == "Multiply")
             {

@@ -82,6 +82,9 @@ namespace SoldeVex.Tests
       Assert.Equal("10.00", GeoCoordinates.GradToDezimal(10.0, 2, true));
       Assert.Equal("8°30'36.00\"", GeoCoordinates.GradToGMS("8.51°"));
       Assert.Equal("-8.51000000", GeoCoordinates.GMSToGrad("-8°30'36\""));
+      // Between -1° and 0° the sign stays; a carry to the next degree goes away from zero.
+      Assert.Equal("-0°30'00.00\"", GeoCoordinates.GradToGMS(-0.5));
+      Assert.Equal("-2°00'00.00\"", GeoCoordinates.GradToGMS(-1.9999999));
     }
 
     [Fact]
@@ -114,6 +117,16 @@ namespace SoldeVex.Tests
       Assert.Equal(2, cut.Results.Y, 9);
       Assert.Equal(2, cut.Results.X, 9);
       Assert.False(new Geradenschnitt(new[] { new Coordinates(0, 0), new Coordinates(1, 1) }, new[] { new Coordinates(0, 1), new Coordinates(1, 2) }).Execute());
+      // A line of constant Y, first or second, meets the other where that one reaches its Y.
+      Coordinates[] constantY = { new Coordinates(2, 0), new Coordinates(2, 4) }, slanted = { new Coordinates(0, 1), new Coordinates(4, 3) };
+      foreach (var lines in new[] { new[] { constantY, slanted }, new[] { slanted, constantY } })
+      {
+        cut = new Geradenschnitt(lines[0], lines[1]);
+        Assert.True(cut.Execute());
+        Assert.Equal(2, cut.Results.Y, 9);
+        Assert.Equal(2, cut.Results.X, 9);
+      }
+      Assert.False(new Geradenschnitt(constantY, new[] { new Coordinates(3, 0), new Coordinates(3, 1) }).Execute());
     }
   }
 
@@ -167,6 +180,8 @@ namespace SoldeVex.Tests
       Assert.True(Matrizen.CholeskyInverse(inverse, 4));
       Assert.True(Matrizen.IsEinheitsmatrix(Matrizen.Multiply(s, inverse, 4), 4));
       Assert.False(Matrizen.CholeskyInverse(new double[,] { { 1, 2 }, { 2, 1 } }, 2));
+      // The test routine inverts its packed 4 by 4 example.
+      Matrizen.Test("UdmInverse");
     }
 
     [Theory]
