@@ -59,9 +59,12 @@ namespace SoldeVex.CaltaZo.GpsBackground {
             Image bitmap = Image.FromStream(drawingStream);
             if (bitmap != null) {
                 // Scales the image to exactly the canvas size, so the aspect ratio of the photo is
-                // not preserved.
-                bitmap = new Bitmap(bitmap, new Size(canvasWidth, canvasHeight));
+                // not preserved. The loaded image and its stream are no longer needed then.
+                Image loaded = bitmap;
+                bitmap = new Bitmap(loaded, new Size(canvasWidth, canvasHeight));
+                loaded.Dispose();
             }
+            drawingStream.Dispose();
             return bitmap;
         }
 
