@@ -67,12 +67,11 @@ namespace SoldeVex.CaltaZo.OsmBackground
             // The class GUID is formatted without braces, so they are added here to match the
             // CLSID subkey name.
             string keyPath = @"CLSID\{" + t.GUID.ToString() + @"}\" + "Implemented Categories";
-            RegistryKey regKey = Registry.ClassesRoot.OpenSubKey(keyPath, true);
-
             // The key only exists once regasm has written the CLSID entry; if it is missing,
             // registration silently skips the category.
-            if (regKey != null)
-                regKey.CreateSubKey(ImplementedCategoriesGuid);
+            using (RegistryKey regKey = Registry.ClassesRoot.OpenSubKey(keyPath, true))
+                if (regKey != null)
+                    regKey.CreateSubKey(ImplementedCategoriesGuid).Close();
         }
 
         /// <summary>
@@ -83,12 +82,11 @@ namespace SoldeVex.CaltaZo.OsmBackground
         static void UnregisterFunction(Type t)
         {
             string keyPath = @"CLSID\{" + t.GUID.ToString() + @"}\" + "Implemented Categories";
-            RegistryKey regKey = Registry.ClassesRoot.OpenSubKey(keyPath, true);
-
             // Passing false means unregistering twice or after a partial registration does not
             // throw.
-            if (regKey != null)
-                regKey.DeleteSubKey(ImplementedCategoriesGuid, false);
+            using (RegistryKey regKey = Registry.ClassesRoot.OpenSubKey(keyPath, true))
+                if (regKey != null)
+                    regKey.DeleteSubKey(ImplementedCategoriesGuid, false);
         }
 
         /// <summary>
@@ -127,15 +125,14 @@ namespace SoldeVex.CaltaZo.OsmBackground
                 // requests on one instance share a single slot and the later one overwrites it.
                 m_osmBackgroundProviderService.Userdata = userdata;
                 // The boxed zone is cast to a nullable int, so only null or a boxed int is
-                // accepted; any other type throws and is only logged.
+                // accepted; any other type throws and goes to the error callback.
                 m_osmBackgroundProviderService.osmBackgroundProviderGetMapCall(xmlDocument, hwnd, canvasWidth,
                         canvasHeight, (int?)utmZone, utmNorth, utmWest, utmSouth, utmEast);
             }
             catch (Exception ex)
             {
-                // Errors are only logged here; the caller gets no return value and must rely on
-                // the error callback.
-                log.Error("GpsGetBitmapExactAsync: " + ex.Message);
+                // The caller gets no return value, so the error goes to its error callback.
+                m_osmBackgroundProviderService.InvokeErrorCallback("GpsGetBitmapExactAsync: " + ex.Message);
             }
 
         }

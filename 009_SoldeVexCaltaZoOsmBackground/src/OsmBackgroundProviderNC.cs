@@ -188,7 +188,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
 		}
 		/// <summary>
 		/// The cast unboxes utmZone, so it must be null or a boxed int; any other boxed type throws
-		/// InvalidCastException, which the catch below only logs.
+		/// InvalidCastException, which the catch below hands to the error callback.
 		/// </summary>
 		void IGpsBackgroundProviderAsync.GpsGetBitmapExactAsyncZ(String xmlDocument, object userdata, int hwnd, int canvasWidth, int canvasHeight, object utmZone, double utmNorth, double utmWest, double utmSouth, double utmEast)
 		{
@@ -201,8 +201,9 @@ namespace SoldeVex.CaltaZo.OsmBackground
 			}
 			catch (Exception ex)
 			{
-				// Errors on the async path are only logged; nothing is returned to the host.
-				log.Error("GpsGetBitmapExactAsync: " + ex.Message);
+				// Nothing is returned to the host on the async path, so the error goes to its error
+				// callback.
+				m_osmBackgroundProviderService.InvokeErrorCallback("GpsGetBitmapExactAsync: " + ex.Message);
 			}
 		}
 		public void GpsSetImageCallback(object theCaller, String gpsImageCallbackName)

@@ -84,20 +84,23 @@ namespace SoldeVex.CaltaZo.OsmBackground
         /// </summary>
         public void StopServer()
         {
-            // If Kill throws, the warning is logged and the remaining processes and the Clear are
-            // skipped.
+            // A Kill that throws, for example on a finished and disposed process, is logged, and
+            // the remaining processes are still killed before the Clear.
             try
             {
-                foreach (object key in m_hashtableProcesses.Keys)
+                lock (m_hashtableProcesses)
                 {
-                    Process p = m_hashtableProcesses[key] as Process;
+                    foreach (object key in m_hashtableProcesses.Keys)
+                    {
+                        Process p = m_hashtableProcesses[key] as Process;
 
-                    // hopefully cleanup
-                    if (p != null)
-                        p.Kill();
+                        // hopefully cleanup
+                        if (p != null)
+                            try { p.Kill(); } catch (Exception ex) { log.Warn(ex.Message); }
+                    }
+
+                    m_hashtableProcesses.Clear();
                 }
-
-                m_hashtableProcesses.Clear();
             }
             catch (Exception ex)
             {
@@ -287,8 +290,11 @@ namespace SoldeVex.CaltaZo.OsmBackground
                 Process mapnikProc = new Process();
                 // Exceptions from Kill are swallowed, so a process that has already exited does
                 // not stop the new request.
-                try { if (m_hashtableProcesses[callerId] != null) (m_hashtableProcesses[callerId] as Process).Kill(); } catch {}
-                m_hashtableProcesses[callerId] = mapnikProc;
+                lock (m_hashtableProcesses)
+                {
+                    try { if (m_hashtableProcesses[callerId] != null) (m_hashtableProcesses[callerId] as Process).Kill(); } catch {}
+                    m_hashtableProcesses[callerId] = mapnikProc;
+                }
 
                 // Mapnik starten
                 mapnikProc.StartInfo.LoadUserProfile       = true;  // Benutzerprofile werden beim Starten des Prozesses geladen, ...
@@ -490,7 +496,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
                     responseImage = computeMapnikImagePath() + @"\Mapnik_" + managedThreadId.ToString() + "_" + ((long)DiemTimeSpan.TotalMilliseconds).ToString() + ".png";
                     log.Debug("responseImage: " + responseImage);
 
-                    string imageArgs = canvasWidth.ToString() + " " + canvasHeight.ToString() + " " + responseImage; // Bildausdehnung
+                    string imageArgs = canvasWidth.ToString() + " " + canvasHeight.ToString() + " " + '\"' + responseImage + '\"'; // Bildausdehnung
                     log.Debug("canvasWidth: " + canvasWidth.ToString());
                     log.Debug("canvasHeight: " + canvasHeight.ToString());
 
@@ -498,14 +504,18 @@ namespace SoldeVex.CaltaZo.OsmBackground
                     mapnikProc.StartInfo.FileName  = "python.exe";
 
                     // The bbox and the projection are quoted because both contain spaces, for
-                    // example "1000.50, 2000.25, 3000.00, 4000.75". Quoting keeps each of them a
-                    // single argument for the script. The script path, bbox, size, output image,
-                    // projection and style file must stay in this order.
-                    mapnikProc.StartInfo.Arguments = pythonScriptPath + " " + '\"' + requestBBox + '\"' + " " + imageArgs + " " + '\"' + projection + '\"' + " " + Path.Combine(relPath, "osm.xml");
+                    // example "1000.50, 2000.25, 3000.00, 4000.75", and so are the paths, which may
+                    // contain spaces too. Quoting keeps each of them a single argument for the
+                    // script. The script path, bbox, size, output image, projection and style file
+                    // must stay in this order.
+                    mapnikProc.StartInfo.Arguments = '\"' + pythonScriptPath + '\"' + " " + '\"' + requestBBox + '\"' + " " + imageArgs + " " + '\"' + projection + '\"' + " " + '\"' + Path.Combine(relPath, "osm.xml") + '\"';
                     if (imposmXmlFile != null)
-                        mapnikProc.StartInfo.Arguments = pythonScriptPath + " " + '\"' + requestBBox + '\"' + " " + imageArgs + " " + '\"' + projection + '\"' + " " + imposmXmlFile;
+                        mapnikProc.StartInfo.Arguments = '\"' + pythonScriptPath + '\"' + " " + '\"' + requestBBox + '\"' + " " + imageArgs + " " + '\"' + projection + '\"' + " " + '\"' + imposmXmlFile + '\"';
 
                     mapnikProc.Start();
+                    // stdout is read on another thread meanwhile, so a script that fills its pipe
+                    // is not left waiting while stderr is read to the end.
+                    System.Threading.Tasks.Task<string> mapnikStdOut = mapnikProc.StandardOutput.ReadToEndAsync();
 
                     // Any text on stderr is logged as an error. If no image was produced, a white
                     // bitmap showing the error lines is saved at responseImage, so the client
@@ -544,12 +554,16 @@ namespace SoldeVex.CaltaZo.OsmBackground
                                 sf.LineAlignment = StringAlignment.Center;
                                 sf.Alignment = StringAlignment.Center;
                                 gfx.DrawString(line, drawFont, Brushes.Black, y, x , sf);
+                                sf.Dispose();
                                 x += lineHeigth;
                             }
                             bmp.Save(responseImage);
+                            drawFont.Dispose();
+                            gfx.Dispose();
+                            bmp.Dispose();
                         }
                     }
-                    writeMapnikOutputLog(mapnikProc.StandardOutput.ReadToEnd());
+                    writeMapnikOutputLog(mapnikStdOut.Result);
 
                     // This wait comes after both redirected streams have been read to the end.
                     mapnikProc.WaitForExit();
@@ -618,36 +632,36 @@ namespace SoldeVex.CaltaZo.OsmBackground
                     {
                         // Image.FromFile keeps the file locked until it is disposed. The image is
                         // therefore copied into a new Bitmap of the requested size and disposed
-                        // before File.Delete runs. Ownership of drawImg passes to the client
-                        // callback.
-                        Image oImg = Image.FromFile(fi.FullName);
-                        if (oImg != null)
-                        {
-                            log.Info("Bild erhalten: " + fi.Name);
-                            if (m_theCaller != null && m_gpsImageCallbackName != null)
+                        // before File.Delete runs, also when the callback throws. Ownership of
+                        // drawImg passes to the client callback.
+                        using (Image oImg = Image.FromFile(fi.FullName))
+                            if (oImg != null)
                             {
-                                string xmlDoc = m_xmlDocument;
-
-                                if (results[3] != null && xmlDoc is string)
+                                log.Info("Bild erhalten: " + fi.Name);
+                                if (m_theCaller != null && m_gpsImageCallbackName != null)
                                 {
-                                    int xmlFenceIndex = xmlDoc.IndexOf("</CaltaZoBackgroundProvider>");
-                                    if (xmlFenceIndex != -1)
-                                        xmlDoc = xmlDoc.Insert(xmlFenceIndex, "<OsmFile>" + results[3]?.ToString() + "</OsmFile>");
+                                    string xmlDoc = m_xmlDocument;
+
+                                    if (results[3] != null && xmlDoc is string)
+                                    {
+                                        int xmlFenceIndex = xmlDoc.IndexOf("</CaltaZoBackgroundProvider>");
+                                        if (xmlFenceIndex != -1)
+                                            xmlDoc = xmlDoc.Insert(xmlFenceIndex, "<OsmFile>" + results[3]?.ToString() + "</OsmFile>");
+                                    }
+
+                                    // Da das Bild vom Mapnik-Script wieder gelöscht wird können wir in diesem Prozess ein Handle auf das Image halten.
+                                    // Um zu vermeiden, dass der Returnwert eine SharedBitmap ist ... 
+                                    Bitmap drawImg = new Bitmap(oImg, new Size((int)results[1], (int)results[2]));
+                                    // Only pixels of exactly this colour become transparent.
+                                    if (m_layerList.Contains("TEXT"))
+                                    { // es wird nur ein Text-Hintergrundbild benötigt
+                                        drawImg.MakeTransparent(Color.FromArgb(255, 255, 250));
+                                    }                            
+
+                                    m_theCaller.GetType().InvokeMember(m_gpsImageCallbackName, BindingFlags.InvokeMethod, null, m_theCaller, new object[] { drawImg, m_theCallersData, xmlDoc });
                                 }
-
-                                // Da das Bild vom Mapnik-Script wieder gelöscht wird können wir in diesem Prozess ein Handle auf das Image halten.
-                                // Um zu vermeiden, dass der Returnwert eine SharedBitmap ist ... 
-                                Bitmap drawImg = new Bitmap(oImg, new Size((int)results[1], (int)results[2]));
-                                // Only pixels of exactly this colour become transparent.
-                                if (m_layerList.Contains("TEXT"))
-                                { // es wird nur ein Text-Hintergrundbild benötigt
-                                    drawImg.MakeTransparent(Color.FromArgb(255, 255, 250));
-                                }                            
-
-                                m_theCaller.GetType().InvokeMember(m_gpsImageCallbackName, BindingFlags.InvokeMethod, null, m_theCaller, new object[] { drawImg, m_theCallersData, xmlDoc });
+                                oImg.Dispose();
                             }
-                            oImg.Dispose();
-                        }
                     
                         // Das ausgelesene Bild wieder löschen.
                         File.Delete((string)results[0]);
@@ -727,39 +741,40 @@ namespace SoldeVex.CaltaZo.OsmBackground
         {
             try
             {
-                // Concatenating onto null starts from an empty string, so each call rebuilds the
-                // document from scratch.
-                m_xmlDocument = null;
+                // Concatenating onto null starts from an empty string. The document is built in a
+                // local and then stored whole, so a callback never reads a half-built one.
+                string xmlDocument = null;
                 SoldeVex.Utilities.XmlStringWriter xmlWriter = new SoldeVex.Utilities.XmlStringWriter("ISO-8859-1");
 
-                m_xmlDocument += xmlWriter.InitialString;
-                m_xmlDocument += xmlWriter.OpenTag("CaltaZoBackgroundProvider");
+                xmlDocument += xmlWriter.InitialString;
+                xmlDocument += xmlWriter.OpenTag("CaltaZoBackgroundProvider");
 
-                m_xmlDocument += xmlWriter.InlineTag("Result", 0);
-                m_xmlDocument += xmlWriter.OpenTag("Copyright");
+                xmlDocument += xmlWriter.InlineTag("Result", 0);
+                xmlDocument += xmlWriter.OpenTag("Copyright");
 
-                m_xmlDocument += xmlWriter.OpenTag("Screen");
+                xmlDocument += xmlWriter.OpenTag("Screen");
                 string line1_100 = "Local PostgreSQL/PostGIS Database (Mapnik)";
-                m_xmlDocument += xmlWriter.InlineTag("line", line1_100);
+                xmlDocument += xmlWriter.InlineTag("line", line1_100);
                 // Screen lines carry the link markup in braces, while the Printer lines below use
                 // plain text.
                 string line2_100 = "Data: (C) {OpenStreetMap{http://www.openstreetmap.com}} contributors";
-                m_xmlDocument += xmlWriter.InlineTag("line", line2_100);
+                xmlDocument += xmlWriter.InlineTag("line", line2_100);
                 string line3_100 = "Level: NASA SRTM V2, PD License";
-                m_xmlDocument += xmlWriter.InlineTag("line", line3_100);
-                m_xmlDocument += xmlWriter.CloseTag();
+                xmlDocument += xmlWriter.InlineTag("line", line3_100);
+                xmlDocument += xmlWriter.CloseTag();
 
-                m_xmlDocument += xmlWriter.OpenTag("Printer");
+                xmlDocument += xmlWriter.OpenTag("Printer");
                 string line1_600 = "Local PostgreSQL/PostGIS Database (Mapnik)";
-                m_xmlDocument += xmlWriter.InlineTag("line", line1_600);
+                xmlDocument += xmlWriter.InlineTag("line", line1_600);
                 string line2_600 = "Data: (C) OpenStreetMap contributors";
-                m_xmlDocument += xmlWriter.InlineTag("line", line2_600);
+                xmlDocument += xmlWriter.InlineTag("line", line2_600);
                 string line3_600 = "Level: NASA SRTM V2, PD License";
-                m_xmlDocument += xmlWriter.InlineTag("line", line3_600);
-                m_xmlDocument += xmlWriter.CloseTag();
+                xmlDocument += xmlWriter.InlineTag("line", line3_600);
+                xmlDocument += xmlWriter.CloseTag();
 
-                m_xmlDocument += xmlWriter.CloseTag();
-                m_xmlDocument += xmlWriter.CloseTag();
+                xmlDocument += xmlWriter.CloseTag();
+                xmlDocument += xmlWriter.CloseTag();
+                m_xmlDocument = xmlDocument;
             }
             catch { }
         }

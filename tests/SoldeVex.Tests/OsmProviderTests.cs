@@ -116,6 +116,44 @@ namespace SoldeVex.Tests
     }
 
     [Fact]
+    public void TalkativeRendererAndPathsWithSpaces()
+    {
+      // A renderer that writes more to stdout than a pipe holds, and a TEMP whose path has a space.
+      string folder = "/tmp/caltazo tests/";
+      Directory.CreateDirectory(folder + "bin");
+      File.WriteAllText(folder + "bin/python.exe", "#!/bin/sh\nhead -c 300000 /dev/zero | tr '\\0' x\nexec python3 \"$@\"\n");
+      System.Diagnostics.Process.Start("chmod", "+x \"" + folder + "bin/python.exe\"").WaitForExit();
+      string path = Environment.GetEnvironmentVariable("PATH");
+      Environment.SetEnvironmentVariable("PATH", folder + "bin:" + path);
+      Environment.SetEnvironmentVariable("TEMP", folder);
+      try
+      {
+        MainForm host = HostWith("OsmBackgroundProviderNC");
+        Assert.True(Ui.WaitFor(() => host.BackgroundImage != null), host.StatusBarText);
+        Assert.Equal(Color.FromArgb(242, 239, 233).ToArgb(), ((Bitmap)host.BackgroundImage).GetPixel(1, 1).ToArgb());
+        host.ReleaseBackgroundProvider();
+      }
+      finally
+      {
+        Environment.SetEnvironmentVariable("PATH", path);
+      }
+    }
+
+    [Theory]
+    [InlineData("OsmBackgroundProviderNC")]
+    [InlineData("OsmBackgroundProvider")]
+    public void FailingRequestReachesTheErrorCallback(string providerName)
+    {
+      MainForm host = HostWith(providerName);
+      Ui.WaitFor(() => host.BackgroundImage != null);
+      host.SetStatusBarText("");
+      // A zone that is no int.
+      MainForm.CallLate(host.BackgroundProvider, "IGpsBackgroundProviderAsync", "GpsGetBitmapExactAsyncZ", "", 1, 0, 100, 100, "32", 5800000.0, 32500000.0, 5799000.0, 32501000.0);
+      Assert.StartsWith("GpsGetBitmapExactAsync: ", host.StatusBarText);
+      host.ReleaseBackgroundProvider();
+    }
+
+    [Fact]
     public void StopServerEndsARunningRenderer()
     {
       MainForm host = HostWith("OsmBackgroundProviderNC");

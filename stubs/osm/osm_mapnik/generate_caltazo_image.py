@@ -3,7 +3,8 @@
 # is a renderer). Same arguments: "west, south, east, north" width height image "projection" style.
 # Writes a PNG of the asked size drawn from the request: the style's ground colour and a grid
 # every 1000 units of the projection, with label marks for the *_text styles, which are drawn on
-# the colour 255,255,250 that the OSM provider turns transparent. Errors go to stderr.
+# the colour 255,255,250 that the OSM provider turns transparent. Errors go to stderr. Paths come
+# as the provider builds them for Windows, so a backslash in them separates folders.
 import os
 import struct
 import sys
@@ -25,6 +26,7 @@ def main(argv):
         print("usage: generate_caltazo_image.py \"west, south, east, north\" width height image \"projection\" style", file=sys.stderr)
         return 2
     bbox, width, height, image, projection, style = argv[1], int(argv[2]), int(argv[3]), argv[4], argv[5], argv[6]
+    image, style = image.replace("\\", "/"), style.replace("\\", "/")
     if not os.path.isfile(style):
         print("Mapnik: style file not found: " + style, file=sys.stderr)
         return 1
