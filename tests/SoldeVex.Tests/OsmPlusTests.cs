@@ -106,9 +106,11 @@ namespace SoldeVex.Tests
     {
       public Image Image;
       public string Xml;
+      public int Count;
 
       public void Callback(Image image, object userdata, string xmlDocument)
       {
+        Count++;
         Image = image;
         Xml = xmlDocument;
       }
@@ -160,6 +162,16 @@ namespace SoldeVex.Tests
       Bitmap late = Filled(Color.Green);
       callback.Invoke(plus, new object[] { field("m_obpmOSMLocal"), late, new object[] { "100", 7 }, Copyright("spät") });
       Assert.Throws<ArgumentException>(() => late.Width);
+
+      // With text off, a text image arriving after map and tiles builds no second composite.
+      typeof(OsmDatabasePlusHillshadingTiles).GetField("m_fTexteAnzeigen", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(plus, false);
+      imageList["300"] = new Pair<Image, string>[3];
+      userdata = new object[] { "300", 8 };
+      callback.Invoke(plus, new object[] { field("m_obpmOSMLocal"), Filled(Color.Red), userdata, Copyright("Karte") });
+      callback.Invoke(plus, new object[] { field("m_obpmOSMTiles"), Filled(Color.Transparent), userdata, Copyright("Kacheln") });
+      Assert.Equal(2, receiver.Count);
+      callback.Invoke(plus, new object[] { field("m_obpmOSMLocalText"), Filled(Color.Black), userdata, Copyright("Text") });
+      Assert.Equal(2, receiver.Count);
     }
 
     [Fact]

@@ -103,8 +103,9 @@ namespace SoldeVex.OsmBackgroundPlus
 				else if (obpm == m_obpmOSMLocalText) images[2] = new Pair<Image, string>(image, xmlDocument);
 
 				// The composite is built once the map and tiles are in, and the text too when it
-				// is shown. With text off, slot 2 is neither waited for nor drawn.
-				if (images[0] != null && images[1] != null && (!showText || images[2]!=null))
+				// is shown. With text off, slot 2 is neither waited for nor drawn, and a text image
+				// arriving after the others builds no second composite.
+				if (images[0] != null && images[1] != null && (!showText || images[2]!=null) && (showText || obpm != m_obpmOSMLocalText))
 				{
 					// When CALTAZO_DEBUG is "JA", the layers are also written to files before
 					// being combined.
@@ -123,6 +124,7 @@ namespace SoldeVex.OsmBackgroundPlus
             System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(image_temp);
             graphics.DrawImage(images[1].First, new Point(0, 0));
             if (showText && images[2].First != null) graphics.DrawImage(images[2].First, new Point(0, 0));
+            graphics.Dispose();
 
             if (image_temp != null)
             {
@@ -262,7 +264,7 @@ namespace SoldeVex.OsmBackgroundPlus
       // The key must also reach the callback, so it travels as the first element of the wrapped
       // userdata.
       string imageKey = DateTime.Now.Ticks.ToString();
-      ImageList[imageKey] = new Pair<Image, string>[3];
+      lock (ImageList) ImageList[imageKey] = new Pair<Image, string>[3];
       object userdataObj = new object[] { imageKey, userdata };
       foreach (OsmBackgroundProviderManager obpm in m_obpmList)
       {
@@ -273,7 +275,7 @@ namespace SoldeVex.OsmBackgroundPlus
 		void IGpsBackgroundProviderAsync.GpsGetBitmapExactAsync(string xmlDocument, object userdata, int hwnd, int canvasWidth, int canvasHeight, double utmNorth, double utmWest, double utmSouth, double utmEast)
 		{
 			string imageKey = DateTime.Now.Ticks.ToString();
-			ImageList[imageKey] = new Pair<Image, string>[3];
+			lock (ImageList) ImageList[imageKey] = new Pair<Image, string>[3];
 			object userdataObj = new object[] { imageKey, userdata };
       int cnt = 0;
 			foreach (OsmBackgroundProviderManager obpm in m_obpmList)
@@ -318,7 +320,7 @@ namespace SoldeVex.OsmBackgroundPlus
 			try
 			{
 				string imageKey = DateTime.Now.Ticks.ToString();
-				ImageList[imageKey] = new Pair<Image, string>[3];
+				lock (ImageList) ImageList[imageKey] = new Pair<Image, string>[3];
 				object userdataObj = new object[] { imageKey, userdata };
         int cnt = 0;
 				foreach (OsmBackgroundProviderManager obpm in m_obpmList)
@@ -386,6 +388,7 @@ namespace SoldeVex.OsmBackgroundPlus
 									Graphics graphics = Graphics.FromImage(retval);
 									graphics.DrawImage(images[1].First, new Point(0, 0));
 									if (m_fTexteAnzeigen && images[2].First != null) graphics.DrawImage(images[2].First, new Point(0, 0));
+									graphics.Dispose();
 
 									(userdata as object[])[0] = "OK";
 									(userdata as object[])[1] = retval;
