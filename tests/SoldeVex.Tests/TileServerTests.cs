@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using CaltaZo;
 using SoldeVex.TileServerBackgroundProvider;
@@ -85,6 +86,19 @@ namespace SoldeVex.Tests
       Assert.Contains("Höhen: NASA SRTM, PD License", host.CopyrightLines);
       Assert.Contains("<line>Schummerung</line>", (string)MainForm.CallLate(host.BackgroundProvider, "IGpsProgramInformation", "GpsXmlData"));
       host.ReleaseBackgroundProvider();
+    }
+
+    [Fact]
+    public void ContourLinesNeedTheirOwnInstance()
+    {
+      var manager = new TileServerElevationManager();
+      manager.Connect();
+      Assert.NotNull(manager.RetrieveContourLinesBitmap(11, 1100, 700));
+      // A contour instance without the second interface gives no tiles; hillshading still does.
+      object contourLines = typeof(TileServerElevationManager).GetField("m_contourLines", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+      contourLines.GetType().GetField("DigitalElevationInterfaceType").SetValue(contourLines, null);
+      Assert.Null(manager.RetrieveContourLinesBitmap(11, 1100, 700));
+      Assert.NotNull(manager.RetrieveHillshadedBitmap(11, 1100, 700));
     }
 
     [Fact]

@@ -109,8 +109,8 @@ namespace SoldeVex.TileServerBackgroundProvider
 		}
 
 		/// <summary>
-		/// Reflects hillshading alone; the contour-line methods also check this flag rather than
-		/// the contour-line instance's own.
+		/// Reflects hillshading alone; the contour-line methods check the contour-line instance's
+		/// own.
 		/// </summary>
 		public bool IsAvailable
 		{
@@ -144,7 +144,7 @@ namespace SoldeVex.TileServerBackgroundProvider
 		/// </summary>
 		public Bitmap RetrieveContourLinesBitmap(int zoom, int img0, int img1, int iSmooth = 1)
 		{
-			if (IsAvailable)
+			if (m_contourLines.IsAvailable && m_contourLines.DigitalElevationInterfaceType != null)
 			{
 				MethodInfo methodInfo = m_contourLines.DigitalElevationInterfaceType.GetMethod("RetrieveContourLinesBitmap");
 				if (methodInfo != null)
