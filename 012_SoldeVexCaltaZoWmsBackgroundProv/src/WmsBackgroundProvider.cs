@@ -29,19 +29,19 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
             // Adds the category GUID under this class's Implemented Categories key so the host can
             // find the provider. Nothing is done if that key is missing.
             string key = @"CLSID\{" + t.GUID.ToString() + @"}\Implemented Categories";
-            Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(key, true);
-            if (rk != null)
-                rk.CreateSubKey(ImplementedCategoriesGuid);
+            using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(key, true))
+                if (rk != null)
+                    rk.CreateSubKey(ImplementedCategoriesGuid).Close();
         }
 
         [ComUnregisterFunction()]
         private static void UnregisterFunction(Type t)
         {
             string key = @"CLSID\{" + t.GUID.ToString() + @"}\Implemented Categories";
-            Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(key, true);
             // false suppresses the exception when the category subkey is already absent.
-            if (rk != null)
-                rk.DeleteSubKey(ImplementedCategoriesGuid, false);
+            using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(key, true))
+                if (rk != null)
+                    rk.DeleteSubKey(ImplementedCategoriesGuid, false);
         }
 
         private WmsBackgroundProviderServices m_wmsBackgroundProviderServices;

@@ -187,7 +187,8 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 						FormUtilities.Alert( this, "Es ist kein Bildformat ausgewählt." + suffix );
 						e.Cancel = true;
 					}
-					if( imageFormat != ( this.treeView.SelectedNode.Tag as WmsBackgroundProviderCapability ).rootLayer.ImageType )
+					// A refused choice keeps the stored image format.
+					if( !e.Cancel && imageFormat != ( this.treeView.SelectedNode.Tag as WmsBackgroundProviderCapability ).rootLayer.ImageType )
 					{
 						( this.treeView.SelectedNode.Tag as WmsBackgroundProviderCapability ).rootLayer.ImageType = imageFormat;
 						UpdateSelection();
@@ -487,7 +488,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			{
 				TreeNode node = FindWMSNode( this.treeView.SelectedNode );
 				if( node == null )
-					throw new Exception( "Zum Knoten \"" + this.treeView.SelectedNode.Text + "\" wurde kein WMS-Knoten gefunden." );
+					throw new Exception( "Zum Knoten \"" + this.treeView.SelectedNode?.Text + "\" wurde kein WMS-Knoten gefunden." );
 				string wmsName = node.Text;
 				if( ! string.IsNullOrEmpty( wmsName ) &&
 						FormUtilities.Ask( this, "Soll der Kartendienst \"" + wmsName + "\" wirklich gelöscht werden?" ) )
@@ -689,7 +690,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 				return;
 
 			TreeNode wnode = this.treeView.SelectedNode;
-			if( wnode.Tag is WmsBackgroundProviderCapabilityLayer )
+			if( wnode != null && wnode.Tag is WmsBackgroundProviderCapabilityLayer )
 			{
 				if( this.checkBoxScaleBounds.Checked && wnode.Nodes.Count == 0 )
 				{
@@ -725,7 +726,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 				return;
 
 			TreeNode wnode = this.treeView.SelectedNode;
-			if( wnode.Tag is WmsBackgroundProviderCapabilityLayer && wnode.Nodes.Count == 2 )
+			if( wnode != null && wnode.Tag is WmsBackgroundProviderCapabilityLayer && wnode.Nodes.Count == 2 )
 			{
 				TreeNode fnode = wnode.Nodes[ 0 ];
 				TreeNode pnode = wnode.Nodes[ 1 ];
@@ -749,7 +750,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 				return;
 
 			TreeNode wnode = this.treeView.SelectedNode;
-			if( wnode.Tag is WmsBackgroundProviderCapabilityLayer && wnode.Nodes.Count == 2 )
+			if( wnode != null && wnode.Tag is WmsBackgroundProviderCapabilityLayer && wnode.Nodes.Count == 2 )
 			{
 				TreeNode fnode = wnode.Nodes[ 0 ];
 				TreeNode pnode = wnode.Nodes[ 1 ];

@@ -54,18 +54,17 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
             if (!System.IO.Directory.Exists(WmsBackgroundProviderDirectory))
                 new DirectoryInfo(WmsBackgroundProviderDirectory).Create();
 
-            // wmsName goes straight into the file name, so it must be valid in a Windows path. If
-            // Serialize throws, the stream is left open.
-            FileStream outfile = new FileStream(WmsBackgroundProviderDirectory + Path.DirectorySeparatorChar + wmsName + @".xml", FileMode.Create, FileAccess.Write);
-            serializer.Serialize(outfile, wmsBackgroundProviderCapability);
-            outfile.Close();
+            // wmsName goes straight into the file name, so it must be valid in a Windows path. The
+            // stream is closed also when Serialize throws.
+            using (FileStream outfile = new FileStream(WmsBackgroundProviderDirectory + Path.DirectorySeparatorChar + wmsName + @".xml", FileMode.Create, FileAccess.Write))
+                serializer.Serialize(outfile, wmsBackgroundProviderCapability);
 
             return wmsName + ".xml";
         }
 
         /// <summary>
         /// Returns null when the file does not exist. A file that exists but cannot be parsed
-        /// throws, and the stream stays open.
+        /// throws, and the stream is closed.
         /// </summary>
         public static WmsBackgroundProviderCapability xmlDeserialize(String wmsFilename)
         {
@@ -75,10 +74,12 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
             if (!System.IO.File.Exists(WmsBackgroundProviderDirectory + Path.DirectorySeparatorChar + wmsFilename))
                 return null;
 
-            FileStream infile = new FileStream(Path.Combine(WmsBackgroundProviderDirectory, wmsFilename), FileMode.Open, FileAccess.Read);
-            XmlSerializer serializer = new XmlSerializer(typeof(WmsBackgroundProviderCapability), "SoldeVex.CaltaZo.WmsBackgoundProvider");
-            object obj = serializer.Deserialize(infile);
-            infile.Close();
+            object obj;
+            using (FileStream infile = new FileStream(Path.Combine(WmsBackgroundProviderDirectory, wmsFilename), FileMode.Open, FileAccess.Read))
+            {
+                XmlSerializer serializer = new XmlSerializer(typeof(WmsBackgroundProviderCapability), "SoldeVex.CaltaZo.WmsBackgoundProvider");
+                obj = serializer.Deserialize(infile);
+            }
 
             return (WmsBackgroundProviderCapability)obj;
         }

@@ -575,17 +575,18 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 
 			log.Info("WMS URL on OpenRead: " + s);
 			
-			WebClient w = new WebClient();
-			Stream strm = w.OpenRead(s);
+			using (WebClient w = new WebClient())
+			using (Stream strm = w.OpenRead(s))
+			using (StreamReader sr = new StreamReader(strm, true))
+			{
+				XmlDocument theXmlDocument = new XmlDocument();
+				// No resolver is set, so the document loads no external DTDs or entities.
+				theXmlDocument.XmlResolver = null;
+				string s2 = sr.ReadToEnd();
+				theXmlDocument.LoadXml(s2);
 
-			StreamReader sr = new StreamReader(strm, true);
-			XmlDocument theXmlDocument = new XmlDocument();
-			// No resolver is set, so the document loads no external DTDs or entities.
-			theXmlDocument.XmlResolver = null;
-			string s2 = sr.ReadToEnd();
-			theXmlDocument.LoadXml(s2);
-			
-			return theXmlDocument;
+				return theXmlDocument;
+			}
 		}
 
 		private string Analyse(System.Windows.Forms.Form theOwner, XmlDocument xmlCapabilityDocument, string wmsUrl, out WmsBackgroundProviderCapability WmsBackgroundProviderCapability)
@@ -647,6 +648,8 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 		private WmsBackgroundProviderCapabilityLayer AnalyseLayerTree(XmlDocument xmlCapabilityDocument)
 		{
 			XmlNode rootLayer = xmlCapabilityDocument.SelectSingleNode("//WMT_MS_Capabilities/Capability/Layer");
+			if (rootLayer == null)
+				return null;
 
 			string layerTitle;
 			string layerName;
@@ -857,9 +860,9 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 				if (parentLayer.childLayerList == null)
 					parentLayer.childLayerList = new ArrayList();
 				parentLayer.childLayerList.Add(childLayer);
-				// The child starts with its parent's SRS list object; the codes added below
-				// therefore also go into the parent's list and those of any layer sharing it.
-				childLayer.srsArray = parentLayer.srsArray;
+				// The child starts with a copy of its parent's SRS list, so the codes added below
+				// stay its own and do not reach the parent or its siblings.
+				childLayer.srsArray = parentLayer.srsArray == null ? null : new ArrayList(parentLayer.srsArray);
 
 				if (layerNodeSrsArray != null)
 				{
@@ -985,12 +988,13 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			format.Alignment = StringAlignment.Center;
 			format.LineAlignment = StringAlignment.Center;
 			gphx.DrawString(text, font, Brushes.Red, canvasWidth / 2, canvasHeight / 2, format);
+			format.Dispose();
+			font.Dispose();
+			gphx.Dispose();
 
 			if (image != null && this.m_theCaller != null && this.m_gpsImageCallbackName != null)
 				this.m_theCaller.GetType().InvokeMember(this.m_gpsImageCallbackName, BindingFlags.InvokeMethod, null, this.m_theCaller,
 					new object[] { image, this.m_theCallersData, this.m_xmlDocument });
-
-			gphx.Dispose();
 		}
 
 		/// <summary>
@@ -1113,14 +1117,14 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			log.Debug(cBefore);
 			try
 			{
-				// The result document is rebuilt for every request and handed to the image
-				// callback; a request still running when the next one starts receives the newer
-				// document.
-				m_xmlDocument = null;
+				// The result document is rebuilt for every request, in a local that is stored whole,
+				// and handed to the image callback; a request still running when the next one
+				// starts receives the newer document.
+				string xmlDocument = null;
 				XmlStringWriter w = new XmlStringWriter("ISO-8859-1");
-				m_xmlDocument += w.InitialString;
-				m_xmlDocument += w.OpenTag("CaltaZoBackgroundProvider");
-				m_xmlDocument += w.InlineTag("Result", 0);
+				xmlDocument += w.InitialString;
+				xmlDocument += w.OpenTag("CaltaZoBackgroundProvider");
+				xmlDocument += w.InlineTag("Result", 0);
 
 				if (wmsCapEx.KandCap.Copyrighttext != null)
 				{
@@ -1131,25 +1135,26 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 					var copys = wmsCapEx.KandCap.Copyrighttext
 							.Replace("$$YEAR$$", theYear).Replace("$$MONTH$$", theMonth)
 							.Split("|".ToCharArray());
-					m_xmlDocument += w.OpenTag("Copyright");
+					xmlDocument += w.OpenTag("Copyright");
 					if (copys != null && copys.Length > 0 && copys[0].IsValid())
 					{
-						m_xmlDocument += w.OpenTag("Screen");
-						foreach (string copy in copys) m_xmlDocument += w.InlineTag("line", copy);
-						m_xmlDocument += w.CloseTag();
+						xmlDocument += w.OpenTag("Screen");
+						foreach (string copy in copys) xmlDocument += w.InlineTag("line", copy);
+						xmlDocument += w.CloseTag();
 					}
 					copys = wmsCapEx.KandCap.CopyrightDruck?.Replace("$$YEAR$$", theYear).Replace("$$MONTH$$", theMonth)
 							.Split("|".ToCharArray());
 					if (copys != null && copys.Length > 0 && copys[0].IsValid())
 					{
-						m_xmlDocument += w.OpenTag("Printer");
-						foreach (string copy in copys) m_xmlDocument += w.InlineTag("line", copy);
-						m_xmlDocument += w.CloseTag();
+						xmlDocument += w.OpenTag("Printer");
+						foreach (string copy in copys) xmlDocument += w.InlineTag("line", copy);
+						xmlDocument += w.CloseTag();
 					}
-					m_xmlDocument += w.CloseTag();
+					xmlDocument += w.CloseTag();
 				}
 
-				m_xmlDocument += w.CloseTag();
+				xmlDocument += w.CloseTag();
+				m_xmlDocument = xmlDocument;
 			}
 			catch (Exception x)
 			{
@@ -1185,30 +1190,30 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 				HttpWebRequest httpWebRequest = asyncResultI.AsyncState as HttpWebRequest;
 				try
 				{
-					WebResponse rsp = httpWebRequest.EndGetResponse(asyncResultI);
-
-					// A ContentLength of -1 means the length is unknown and is still read; a
-					// zero-length response delivers nothing and reports no error.
-					if ((rsp != null) && ((rsp.ContentLength > 0) || (rsp.ContentLength == -1)))
-					{
-						Stream stream = rsp.GetResponseStream();
-
-						if (stream != null)
+					// The response is closed however it ends. A ContentLength of -1 means the length
+					// is unknown and is still read; a zero-length response delivers nothing and
+					// reports no error.
+					using (WebResponse rsp = httpWebRequest.EndGetResponse(asyncResultI))
+						if ((rsp != null) && ((rsp.ContentLength > 0) || (rsp.ContentLength == -1)))
 						{
-							// A service error that is not an image fails here and goes to the
-							// error callback below.
-							Image image = new Bitmap(stream);
-							if (image != null && this.m_theCaller != null && this.m_gpsImageCallbackName != null)
-								this.m_theCaller.GetType().InvokeMember(this.m_gpsImageCallbackName, BindingFlags.InvokeMethod, null, this.m_theCaller,
-									new object[] { image, this.m_theCallersData, this.m_xmlDocument });
+							Stream stream = rsp.GetResponseStream();
 
-							stream.Close();
+							if (stream != null)
+							{
+								// A service error that is not an image fails here and goes to the
+								// error callback below.
+								Image image = new Bitmap(stream);
+								if (image != null && this.m_theCaller != null && this.m_gpsImageCallbackName != null)
+									this.m_theCaller.GetType().InvokeMember(this.m_gpsImageCallbackName, BindingFlags.InvokeMethod, null, this.m_theCaller,
+										new object[] { image, this.m_theCallersData, this.m_xmlDocument });
 
-							log.DebugFormat(">>> Leave {0}: Image of {1} bytes delivered.", bModulName, rsp.ContentLength);
+								stream.Close();
 
-							return;
+								log.DebugFormat(">>> Leave {0}: Image of {1} bytes delivered.", bModulName, rsp.ContentLength);
+
+								return;
+							}
 						}
-					}
 				}
 				catch (Exception e)
 				{
@@ -1277,22 +1282,9 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 					double currUpperRightLon = double.Parse(layer.latLonBbox.maxx, CultureInfo.InvariantCulture);
 					double currUpperRightLat = double.Parse(layer.latLonBbox.maxy, CultureInfo.InvariantCulture);
 
-					// Each branch skips a layer whose box reaches over one corner of the request;
-					// the skipped layers stay in the list, while layers added to tList are removed
-					// from it below.
-					if (currLowerLeftLon <= lowerLeftLon && currLowerLeftLat <= lowerLeftLat)
-					{
-						continue;
-					}
-					else if (currLowerLeftLon <= lowerLeftLon && currUpperRightLat >= upperRightLat)
-					{
-						continue;
-					}
-					else if (currUpperRightLon >= upperRightLon && currUpperRightLat >= upperRightLat)
-					{
-						continue;
-					}
-					else if (currUpperRightLon >= upperRightLon && currLowerLeftLat <= lowerLeftLat)
+					// A layer whose box overlaps the request is skipped and stays in the list, while
+					// layers added to tList are removed from it below.
+					if (currLowerLeftLon <= upperRightLon && currUpperRightLon >= lowerLeftLon && currLowerLeftLat <= upperRightLat && currUpperRightLat >= lowerLeftLat)
 					{
 						continue;
 					}
@@ -1341,7 +1333,8 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			{
 				wmsBackgroundProviderCapabilityLayerArrayList.Add(wmsCap.rootLayer);
 			}
-			// The root layer must have a child list here; capabilities without child layers throw.
+			// Capabilities are read back from the registry's files, which gives a root layer without
+			// child layers an empty child list.
 			for (int j = 0; j < wmsCap.rootLayer.childLayerList.Count; j++)
 			{
 				SearchQueryTraversLayerTree((WmsBackgroundProviderCapabilityLayer)wmsCap.rootLayer.childLayerList[j], wmsBackgroundProviderCapabilityLayerArrayList);

@@ -100,6 +100,15 @@ namespace SoldeVex.Tests
       Assert.Equal("8.5", gewaesser.latLonBbox.minx);
       Assert.Equal("EPSG:25832", ((WmsBackgroundProviderCapabilityBBox)gewaesser.bboxArray[0]).epsg);
       Assert.Equal("50", caps.GetWmsLayerArray()[0].scaleHint.maxScale);
+
+      // Siblings keep their own SRS codes apart.
+      var document = new System.Xml.XmlDocument();
+      document.LoadXml("<WMT_MS_Capabilities><Capability><Layer><SRS>EPSG:4326</SRS><Layer><Name>a</Name><SRS>EPSG:25832</SRS></Layer>" +
+        "<Layer><Name>b</Name><SRS>EPSG:25833</SRS></Layer></Layer></Capability></WMT_MS_Capabilities>");
+      var root = (WmsBackgroundProviderCapabilityLayer)typeof(WmsBackgroundProviderServices).GetMethod("AnalyseLayerTree", BindingFlags.Instance | BindingFlags.NonPublic)
+        .Invoke(new WmsBackgroundProviderServices(), new object[] { document });
+      Assert.Equal(new[] { "EPSG:4326", "EPSG:25833" }, ((WmsBackgroundProviderCapabilityLayer)root.childLayerList[1]).srsArray.Cast<string>());
+      Assert.Equal(new[] { "EPSG:4326" }, root.srsArray.Cast<string>());
     }
 
     [Theory]
@@ -210,6 +219,44 @@ namespace SoldeVex.Tests
     }
 
     [Fact]
+    public void ServiceDialogWithoutSelectionOrImageFormat()
+    {
+      Register("Testdienst");
+      string format = Saved("Testdienst").rootLayer.ImageType;
+      string failure = null;
+      var messages = Ui.Run(() => new WmsBackgroundProviderDlgVerwaltung().ShowDialog(), dialog => dialog.BeginInvoke(new Action(() =>
+      {
+        try {
+        // With no node selected the scale controls change nothing.
+        TreeView tree = Find<TreeView>(dialog, "treeView");
+        tree.SelectedNode = null;
+        CheckBox bounds = Find<CheckBox>(dialog, "checkBoxScaleBounds");
+        bounds.Focus();
+        bounds.Checked = true;
+        Type(dialog, "textBoxVon", "1000");
+        Type(dialog, "textBoxBis", "50000");
+        // The service chosen without an image format: OK is refused, then the dialog cancelled.
+        tree.SelectedNode = tree.Nodes[0];
+        dialog.GetType().GetMethod("ImageClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { tree.Nodes[0] });
+        Find<ComboBox>(dialog, "comboBoxImageFormat").SelectedIndex = 0;
+        Find<Button>(dialog, "buttonOk").PerformClick();
+        var closer = new Timer { Interval = 200 };
+        closer.Tick += (s, e) =>
+        {
+          if (Application.OpenForms.Cast<Form>().Any(f => f.Modal && f != dialog))
+            return;
+          closer.Stop();
+          dialog.DialogResult = DialogResult.Cancel;
+        };
+        closer.Start();
+        } catch (Exception ex) { failure = ex.ToString(); dialog.DialogResult = DialogResult.Cancel; }
+      })));
+      Assert.Null(failure);
+      Assert.Equal("Es ist kein Bildformat ausgewählt. Die Änderungen können nicht übernommen werden.", messages.Single());
+      Assert.Equal(format, Saved("Testdienst").rootLayer.ImageType);
+    }
+
+    [Fact]
     public void FailingRequestReachesTheErrorCallbackAndTheErrorImage()
     {
       Register("Testdienst");
@@ -240,10 +287,11 @@ namespace SoldeVex.Tests
       host.ReleaseBackgroundProvider();
 
       // At 1:250000 a pixel's diagonal is about 93 m, beyond "strassen" (up to 50); a layer whose
-      // box lies inside the extent is left out too. Without EPSG:25833 the layers get EPSG:32633.
+      // box lies beside the extent, reaching past it north and south, is left out too. Without
+      // EPSG:25833 the layers get EPSG:32633.
       object registry = Registry();
       var caps = (WmsBackgroundProviderCapability)registry.GetType().GetMethod("GetWmsBackgroundProviderCapability").Invoke(registry, new object[] { "Testdienst" });
-      caps.GetWmsLayerArray()[2].latLonBbox = new WmsBackgroundProviderCapabilityBBox { minx = "10.9", miny = "50.95", maxx = "11.1", maxy = "51.05" };
+      caps.GetWmsLayerArray()[2].latLonBbox = new WmsBackgroundProviderCapabilityBBox { minx = "12.8", miny = "50.0", maxx = "13.2", maxy = "52.0" };
       foreach (var layer in caps.GetWmsLayerArray())
       {
         layer.srsArray.Remove("EPSG:25833");
