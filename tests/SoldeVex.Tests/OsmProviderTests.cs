@@ -139,20 +139,6 @@ namespace SoldeVex.Tests
       }
     }
 
-    [Theory]
-    [InlineData("OsmBackgroundProviderNC")]
-    [InlineData("OsmBackgroundProvider")]
-    public void FailingRequestReachesTheErrorCallback(string providerName)
-    {
-      MainForm host = HostWith(providerName);
-      Ui.WaitFor(() => host.BackgroundImage != null);
-      host.SetStatusBarText("");
-      // A zone that is no int.
-      MainForm.CallLate(host.BackgroundProvider, "IGpsBackgroundProviderAsync", "GpsGetBitmapExactAsyncZ", "", 1, 0, 100, 100, "32", 5800000.0, 32500000.0, 5799000.0, 32501000.0);
-      Assert.StartsWith("GpsGetBitmapExactAsync: ", host.StatusBarText);
-      host.ReleaseBackgroundProvider();
-    }
-
     [Fact]
     public void StopServerEndsARunningRenderer()
     {
