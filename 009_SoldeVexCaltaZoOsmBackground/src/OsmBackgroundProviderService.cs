@@ -660,7 +660,6 @@ namespace SoldeVex.CaltaZo.OsmBackground
 
                                     m_theCaller.GetType().InvokeMember(m_gpsImageCallbackName, BindingFlags.InvokeMethod, null, m_theCaller, new object[] { drawImg, m_theCallersData, xmlDoc });
                                 }
-                                oImg.Dispose();
                             }
                     
                         // Das ausgelesene Bild wieder löschen.
