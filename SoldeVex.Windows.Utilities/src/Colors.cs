@@ -37,12 +37,12 @@ namespace SoldeVex.Windows.Utilities
           for (int i=0; i<c.Length; i++)
             c[i] = s.Substring(i*2, 2);
           int iA = Convert.ToInt32(c[0], 16);
-				  int iR = Convert.ToInt32(c[1], 16);
-				  int iG = Convert.ToInt32(c[2], 16);
-				  int iB = Convert.ToInt32(c[3], 16);
-          // The pairs are named iR, iG, iB but are read in the A,G,B,R order of ToString, so this
-          // call puts them back in the right channels. Non-hex text throws FormatException.
-          return Color.FromArgb(iA, iB, iR, iG);
+				  int iG = Convert.ToInt32(c[1], 16);
+				  int iB = Convert.ToInt32(c[2], 16);
+				  int iR = Convert.ToInt32(c[3], 16);
+          // The pairs are read in the A,G,B,R order of ToString. Non-hex text throws
+          // FormatException.
+          return Color.FromArgb(iA, iR, iG, iB);
         }
       }
       return defaultColor;

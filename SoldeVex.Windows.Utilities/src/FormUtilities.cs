@@ -203,19 +203,19 @@ namespace SoldeVex.Windows.Utilities
         foreach(Control c in parent.Controls) FindControls(controls, c, typesToIgnore);
       }
 
-      bool fAdd = false;
+      bool fIgnore = false;
       // A control is left out only when its exact runtime type is listed; subclasses of a listed
       // type are still added. Its children are visited either way.
       if (typesToIgnore != null) {
         Type tparent = parent.GetType();
         foreach(Type t in typesToIgnore) {
           if (tparent == t) {
-            fAdd = true;
+            fIgnore = true;
             break;
           }
         }
       }
-      if (fAdd==false) controls.Add(parent);
+      if (fIgnore==false) controls.Add(parent);
     }
 
     /// <summary>

@@ -1,5 +1,5 @@
 namespace SoldeVex.Windows.Utilities
-{//{{ListBoxObject
+{
   /// <summary>
   /// Pairs a display label with an arbitrary object. A list box shows the label through ToString,
   /// and ItemObject gives back the payload.
@@ -21,5 +21,5 @@ namespace SoldeVex.Windows.Utilities
     {
       return m_listBoxLabel;
     }
-  }//}}}
+  }
 }

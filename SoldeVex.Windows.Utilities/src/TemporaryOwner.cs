@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 
 namespace SoldeVex.Windows.Utilities
-{//{{TemporaryOwner
+{
   /// <summary>
   /// Wraps a raw window handle so it can serve as the owner of a dialog.
   /// </summary>
@@ -15,5 +15,5 @@ namespace SoldeVex.Windows.Utilities
     {
       m_hwndPtr = new IntPtr(hwnd);
     }
-  }//}}}
+  }
 }
