@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
@@ -15,13 +14,13 @@ namespace AddressSearchClient {
         /// <summary>
         /// Konstanten:
         /// </summary>
-        private const string cs_clientName = "e5ef57a2-a070-4e90-946f-0dd38ece2947";
+        private const string cs_clientID = "e5ef57a2-a070-4e90-946f-0dd38ece2947";
         /// <summary>
         /// Membervariablen
         /// </summary>
         private IGpsElementServer m_gpsElementServer;
         /// <summary>
-        /// Konstrukor
+        /// Konstruktor
         /// </summary>
         public CaltaZoAddressSearchClient() {
         }
@@ -36,8 +35,8 @@ namespace AddressSearchClient {
             // Handles both classic MenuItem and ToolStripMenuItem senders, since GetMenu and
             // GetToolStripMenu attach this same handler. Any other sender type throws
             // InvalidCastException.
-            string itemsName = (sender is MenuItem ? ((MenuItem)sender).Name : ((ToolStripMenuItem)sender).Name);
-            switch (itemsName) {
+            string itemName = (sender is MenuItem ? ((MenuItem)sender).Name : ((ToolStripMenuItem)sender).Name);
+            switch (itemName) {
             // Matches the Name property set in both menu builders, not the displayed text
             // "&Adresssuche". Renaming one side without the other makes the click do nothing.
             case "Adresssuche":
@@ -65,11 +64,11 @@ namespace AddressSearchClient {
         /// <returns>Der eigene Menüeintag</returns>
         ToolStripMenuItem IGpsElementClient2.GetToolStripMenu(ref bool fAddToMainMenu) {
             EventHandler eventHandler = new EventHandler(OnMenuItemClicked);
-            ToolStripMenuItem toolstripMenuItemFile = new ToolStripMenuItem("&Adresssuche", null, eventHandler);
-            toolstripMenuItemFile.Name = "Adresssuche";
+            ToolStripMenuItem menuItem = new ToolStripMenuItem("&Adresssuche", null, eventHandler);
+            menuItem.Name = "Adresssuche";
             // Setting this to false asks the host not to place the entry in its main menu.
             fAddToMainMenu = false;
-            return toolstripMenuItemFile;
+            return menuItem;
         }
         #endregion
 
@@ -92,14 +91,11 @@ namespace AddressSearchClient {
         /// aufgenommen werden sollen.</param>
         /// <returns>Der eigene Menüeintag</returns>
         MenuItem IGpsElementClient.GetMenu(ref bool fAddToMainMenu) {
-            // The list is filled but never returned. Only the single item reaches the host.
-            List<MenuItem> MenuItems = new List<MenuItem>();
             EventHandler eventHandler = new EventHandler(OnMenuItemClicked);
-            MenuItem FileMenuItem = new MenuItem("&Adresssuche", eventHandler);
-            FileMenuItem.Name = "Adresssuche";
-            MenuItems.Add(FileMenuItem);
+            MenuItem menuItem = new MenuItem("&Adresssuche", eventHandler);
+            menuItem.Name = "Adresssuche";
             fAddToMainMenu = false;
-            return FileMenuItem;
+            return menuItem;
         }
         /// <summary>
         /// Jedes Module muß selber für das Zeichnen der
@@ -122,7 +118,7 @@ namespace AddressSearchClient {
             // Data is claimed only when the host passes back the same identifier OnWriteData
             // emitted, so this constant must stay unchanged for saved data to be recognised. The
             // XML content is not read.
-            if (clientName == cs_clientName) {
+            if (clientName == cs_clientID) {
                 return true;
             } else
                 return false;
@@ -136,7 +132,7 @@ namespace AddressSearchClient {
         string IGpsElementClient.OnWriteData(GpsDataEditor gpsDataEditor, out string clientName) {
             // The identifier written here is what OnReadData later compares against. Both methods
             // rely on the same constant.
-            clientName = cs_clientName;
+            clientName = cs_clientID;
             // Only a fixed test value is stored, so loading restores no state.
             return "<Testdaten>Testdaten</Testdaten>";
         }

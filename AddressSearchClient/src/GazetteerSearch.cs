@@ -22,7 +22,7 @@ namespace AddressSearchClient
         /// inside its try block, logs the error and returns false.
         /// </summary>
         private OdbcConnection m_dbconn = null;
-        private List<Location> m_pairsLocation = new List<Location>();
+        private List<Location> m_locations = new List<Location>();
 
         /// <summary>
         /// Names the registry key the connection string is read from.
@@ -38,7 +38,7 @@ namespace AddressSearchClient
         /// </summary>
         public List<Location> LocationList
         {
-            get { return this.m_pairsLocation; }
+            get { return this.m_locations; }
         }
         #endregion
 
@@ -47,7 +47,7 @@ namespace AddressSearchClient
         /// Opens the connection at once and keeps it open until Dispose; failures are only logged,
         /// so a constructed object may have no usable connection.
         /// </summary>
-        public GazetteerSearch() : base()
+        public GazetteerSearch()
         {
             try
             {
@@ -103,7 +103,7 @@ namespace AddressSearchClient
 
                     // Cleared only after the query ran, so a failed query keeps the earlier
                     // results.
-                    this.m_pairsLocation.Clear();
+                    this.m_locations.Clear();
 
                     while (reader.Read())
                     {
@@ -114,11 +114,8 @@ namespace AddressSearchClient
                         loc.Latitude = reader.GetDouble(1);
                         loc.Name = reader.GetString(2);
 
-                        this.m_pairsLocation.Add(loc);
+                        this.m_locations.Add(loc);
                     }
-
-                    reader.Close();
-                    dbcmd.Dispose();
 
                     return true;
                 }
@@ -161,7 +158,7 @@ namespace AddressSearchClient
 
                     using OdbcDataReader reader = dbcmd.ExecuteReader();
 
-                    this.m_pairsLocation.Clear();
+                    this.m_locations.Clear();
 
                     while (reader.Read())
                     {
@@ -170,11 +167,8 @@ namespace AddressSearchClient
                         loc.Latitude = reader.GetDouble(1);
                         loc.Name = reader.GetString(2);
 
-                        this.m_pairsLocation.Add(loc);
+                        this.m_locations.Add(loc);
                     }
-
-                    reader.Close();
-                    dbcmd.Dispose();
 
                     return true;
                 }
@@ -225,7 +219,7 @@ namespace AddressSearchClient
 
                     using OdbcDataReader reader = dbcmd.ExecuteReader();
 
-                    this.m_pairsLocation.Clear();
+                    this.m_locations.Clear();
 
                     while (reader.Read())
                     {
@@ -235,11 +229,8 @@ namespace AddressSearchClient
                         loc.Longitude = reader.GetDouble(1);
                         loc.Latitude = reader.GetDouble(2);
 
-                        this.m_pairsLocation.Add(loc);
+                        this.m_locations.Add(loc);
                     }
-
-                    reader.Close();
-                    dbcmd.Dispose();
 
                     return true;
                 }
@@ -283,7 +274,7 @@ namespace AddressSearchClient
 
                     using OdbcDataReader reader = dbcmd.ExecuteReader();
 
-                    this.m_pairsLocation.Clear();
+                    this.m_locations.Clear();
 
                     while (reader.Read())
                     {
@@ -292,11 +283,8 @@ namespace AddressSearchClient
                         loc.Longitude = reader.GetDouble(1);
                         loc.Latitude = reader.GetDouble(2);
 
-                        this.m_pairsLocation.Add(loc);
+                        this.m_locations.Add(loc);
                     }
-
-                    reader.Close();
-                    dbcmd.Dispose();
 
                     return true;
                 }
@@ -339,7 +327,7 @@ namespace AddressSearchClient
 
                     using OdbcDataReader reader = dbcmd.ExecuteReader();
 
-                    this.m_pairsLocation.Clear();
+                    this.m_locations.Clear();
 
                     while (reader.Read())
                     {
@@ -348,11 +336,8 @@ namespace AddressSearchClient
                         loc.Longitude = reader.GetDouble(1);
                         loc.Latitude = reader.GetDouble(2);
 
-                        this.m_pairsLocation.Add(loc);
+                        this.m_locations.Add(loc);
                     }
-
-                    reader.Close();
-                    dbcmd.Dispose();
 
                     return true;
                 }
@@ -394,7 +379,7 @@ namespace AddressSearchClient
 
                     using OdbcDataReader reader = dbcmd.ExecuteReader();
 
-                    this.m_pairsLocation.Clear();
+                    this.m_locations.Clear();
 
                     while (reader.Read())
                     {
@@ -403,11 +388,8 @@ namespace AddressSearchClient
                         loc.Longitude = reader.GetDouble(1);
                         loc.Latitude = reader.GetDouble(2);
 
-                        this.m_pairsLocation.Add(loc);
+                        this.m_locations.Add(loc);
                     }
-
-                    reader.Close();
-                    dbcmd.Dispose();
 
                     return true;
                 }

@@ -24,7 +24,7 @@ namespace AddressSearchClient
     private ColumnHeader columnCity;
     private ColumnHeader columnLongitude;
     private ColumnHeader columnLatitude;
-    private Button button_fuzzy_search;
+    private Button buttonFuzzySearch;
     private TabControl tabControl;
     private TabPage tabPageCity;
     private TabPage tabPageStreet;
@@ -33,14 +33,11 @@ namespace AddressSearchClient
     private ColumnHeader columnStreetLongitude;
     private ColumnHeader columnStreetLatitude;
     private ColumnHeader columnDistance;
-    private ColumnHeader columnHeader1;
-    private ColumnHeader columnHeader2;
-    private ColumnHeader columnHeader3;
     private TabPage tabPageOptions;
     private TextBox textBoxScaleStreet;
-    private Label label2;
+    private Label labelScaleStreet;
     private TextBox textBoxScaleCity;
-    private Label label1;
+    private Label labelScaleCity;
 
     private const string cs_dialogName = @"Gazetteer\";
     private const string cs_scale = cs_dialogName + @"Scale\";
@@ -52,8 +49,8 @@ namespace AddressSearchClient
     private int m_tabPageCountOnStartup;
     private int m_scaleCityOnStartup;
     private int m_scaleStreetOnStartup;
-    private Label label4;
-    private Label label3;
+    private Label labelScaleStreetUse;
+    private Label labelScaleCityUse;
 
     public GpsDlgGazetteer( IGpsElementServer gpsElementServer )
     {
@@ -78,7 +75,7 @@ namespace AddressSearchClient
     }
 
     // add a city with it's coordinates to the table
-    private void button_search_Click(object sender, EventArgs e)
+    private void buttonSearch_Click(object sender, EventArgs e)
     {
       bool     isTabPageCity = tabControl.SelectedTab != tabPageStreet;  // true => search for city, false => search for street
       IGpsDataEditor gpsDataEditor = m_gpsElementServer.IGpsDataEditor;
@@ -120,11 +117,11 @@ namespace AddressSearchClient
       // so it sets how coarse the merging is.
       int                 doubleDigits = isTabPageCity ? 1 : 2;
       Hashtable hashtableNameCoordinate = new Hashtable();
-      GpsPoint          destinationGpcPoint = null;
+      GpsPoint          destinationGpsPoint = null;
       if (!isTabPageCity)
       {
         Location destinationLocation = listViewCity.SelectedItems[0].Tag as Location;
-        destinationGpcPoint = gpsDataEditor.GpsPoint(destinationLocation.Longitude, destinationLocation.Latitude);
+        destinationGpsPoint = gpsDataEditor.GpsPoint(destinationLocation.Longitude, destinationLocation.Latitude);
       }
       foreach(Location location in locationList)
       {
@@ -143,7 +140,7 @@ namespace AddressSearchClient
           {
             GpsPoint newGpsPoint = gpsDataEditor.GpsPoint(location.Longitude, location.Latitude);
             // Divided by 1000 to fill the km column.
-            double distance = GpsUtilities.Distance(newGpsPoint.Y, newGpsPoint.X, destinationGpcPoint.Y, destinationGpcPoint.X) / 1000;
+            double distance = GpsUtilities.Distance(newGpsPoint.Y, newGpsPoint.X, destinationGpsPoint.Y, destinationGpsPoint.X) / 1000;
             item.SubItems.Add(new ListViewItem.ListViewSubItem(item, GpsUtilities.ToDecimal(distance, 1)));
           }
           item.Tag = location;
@@ -166,7 +163,7 @@ namespace AddressSearchClient
     }
 
     // add a city with it's coordinates to the table
-    private void button_fuzzy_search_Click(object sender, EventArgs e)
+    private void buttonFuzzySearch_Click(object sender, EventArgs e)
     {
       bool     isTabPageCity = tabControl.SelectedTab != tabPageStreet;  // true => search for city, false => search for street
       IGpsDataEditor gpsDataEditor = m_gpsElementServer.IGpsDataEditor;
@@ -194,11 +191,11 @@ namespace AddressSearchClient
 
       List<Location> locationList = gazetteerSearch.LocationList;
       m_gpsElementServer.SetStatusBarText("Results for search of '" + name + "' - Number of places found: " + locationList.Count.ToString());
-      GpsPoint destinationGpcPoint = null;
+      GpsPoint destinationGpsPoint = null;
       if (!isTabPageCity)
       { // search for streets at the selected coordinates
         Location destinationLocation = listViewCity.SelectedItems[0].Tag as Location;
-        destinationGpcPoint = gpsDataEditor.GpsPoint(destinationLocation.Longitude, destinationLocation.Latitude);
+        destinationGpsPoint = gpsDataEditor.GpsPoint(destinationLocation.Longitude, destinationLocation.Latitude);
       }
 
       listView.Items.Clear();
@@ -218,7 +215,7 @@ namespace AddressSearchClient
           if (!isTabPageCity)
           {
             GpsPoint newGpsPoint = gpsDataEditor.GpsPoint(location.Longitude, location.Latitude);
-            double distance = GpsUtilities.Distance(newGpsPoint.Y, newGpsPoint.X, destinationGpcPoint.Y, destinationGpcPoint.X) / 1000;
+            double distance = GpsUtilities.Distance(newGpsPoint.Y, newGpsPoint.X, destinationGpsPoint.Y, destinationGpsPoint.X) / 1000;
             item.SubItems.Add(new ListViewItem.ListViewSubItem(item, GpsUtilities.ToDecimal(distance, 1)));
           }
           item.Tag = location;
@@ -275,7 +272,7 @@ namespace AddressSearchClient
       this.columnLatitude = new System.Windows.Forms.ColumnHeader();
       this.buttonCenterTo = new System.Windows.Forms.Button();
       this.buttonCancel = new System.Windows.Forms.Button();
-      this.button_fuzzy_search = new System.Windows.Forms.Button();
+      this.buttonFuzzySearch = new System.Windows.Forms.Button();
       this.tabControl = new System.Windows.Forms.TabControl();
       this.tabPageCity = new System.Windows.Forms.TabPage();
       this.tabPageStreet = new System.Windows.Forms.TabPage();
@@ -284,16 +281,13 @@ namespace AddressSearchClient
       this.columnStreetLongitude = new System.Windows.Forms.ColumnHeader();
       this.columnStreetLatitude = new System.Windows.Forms.ColumnHeader();
       this.columnDistance = new System.Windows.Forms.ColumnHeader();
-      this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
-      this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
-      this.columnHeader3 = new System.Windows.Forms.ColumnHeader();
       this.tabPageOptions = new System.Windows.Forms.TabPage();
-      this.label1 = new System.Windows.Forms.Label();
+      this.labelScaleCity = new System.Windows.Forms.Label();
       this.textBoxScaleCity = new System.Windows.Forms.TextBox();
       this.textBoxScaleStreet = new System.Windows.Forms.TextBox();
-      this.label2 = new System.Windows.Forms.Label();
-      this.label3 = new System.Windows.Forms.Label();
-      this.label4 = new System.Windows.Forms.Label();
+      this.labelScaleStreet = new System.Windows.Forms.Label();
+      this.labelScaleCityUse = new System.Windows.Forms.Label();
+      this.labelScaleStreetUse = new System.Windows.Forms.Label();
       this.tabControl.SuspendLayout();
       this.tabPageCity.SuspendLayout();
       this.tabPageStreet.SuspendLayout();
@@ -326,7 +320,7 @@ namespace AddressSearchClient
       this.buttonSearch.TabIndex = 2;
       this.buttonSearch.Text = "&Suchen";
       this.buttonSearch.UseVisualStyleBackColor = true;
-      this.buttonSearch.Click += new System.EventHandler(this.button_search_Click);
+      this.buttonSearch.Click += new System.EventHandler(this.buttonSearch_Click);
       // 
       // listView
       // 
@@ -383,15 +377,15 @@ namespace AddressSearchClient
       this.buttonCancel.UseVisualStyleBackColor = true;
       this.buttonCancel.Click += new System.EventHandler(this.buttonCancel_Click);
       // 
-      // button_fuzzy_search
+      // buttonFuzzySearch
       // 
-      this.button_fuzzy_search.Location = new System.Drawing.Point(98, 32);
-      this.button_fuzzy_search.Name = "button_fuzzy_search";
-      this.button_fuzzy_search.Size = new System.Drawing.Size(110, 23);
-      this.button_fuzzy_search.TabIndex = 5;
-      this.button_fuzzy_search.Text = "&Unscharfe Suche";
-      this.button_fuzzy_search.UseVisualStyleBackColor = true;
-      this.button_fuzzy_search.Click += new System.EventHandler(this.button_fuzzy_search_Click);
+      this.buttonFuzzySearch.Location = new System.Drawing.Point(98, 32);
+      this.buttonFuzzySearch.Name = "buttonFuzzySearch";
+      this.buttonFuzzySearch.Size = new System.Drawing.Size(110, 23);
+      this.buttonFuzzySearch.TabIndex = 5;
+      this.buttonFuzzySearch.Text = "&Unscharfe Suche";
+      this.buttonFuzzySearch.UseVisualStyleBackColor = true;
+      this.buttonFuzzySearch.Click += new System.EventHandler(this.buttonFuzzySearch_Click);
       // 
       // tabControl
       // 
@@ -471,12 +465,12 @@ namespace AddressSearchClient
       // 
       // tabPageOptions
       // 
-      this.tabPageOptions.Controls.Add(this.label4);
-      this.tabPageOptions.Controls.Add(this.label3);
+      this.tabPageOptions.Controls.Add(this.labelScaleStreetUse);
+      this.tabPageOptions.Controls.Add(this.labelScaleCityUse);
       this.tabPageOptions.Controls.Add(this.textBoxScaleStreet);
-      this.tabPageOptions.Controls.Add(this.label2);
+      this.tabPageOptions.Controls.Add(this.labelScaleStreet);
       this.tabPageOptions.Controls.Add(this.textBoxScaleCity);
-      this.tabPageOptions.Controls.Add(this.label1);
+      this.tabPageOptions.Controls.Add(this.labelScaleCity);
       this.tabPageOptions.Location = new System.Drawing.Point(4, 22);
       this.tabPageOptions.Name = "tabPageOptions";
       this.tabPageOptions.Padding = new System.Windows.Forms.Padding(3);
@@ -485,14 +479,14 @@ namespace AddressSearchClient
       this.tabPageOptions.Text = "Optionen";
       this.tabPageOptions.UseVisualStyleBackColor = true;
       // 
-      // label1
+      // labelScaleCity
       // 
-      this.label1.AutoSize = true;
-      this.label1.Location = new System.Drawing.Point(16, 19);
-      this.label1.Name = "label1";
-      this.label1.Size = new System.Drawing.Size(63, 13);
-      this.label1.TabIndex = 0;
-      this.label1.Text = "Maßstab 1 :";
+      this.labelScaleCity.AutoSize = true;
+      this.labelScaleCity.Location = new System.Drawing.Point(16, 19);
+      this.labelScaleCity.Name = "labelScaleCity";
+      this.labelScaleCity.Size = new System.Drawing.Size(63, 13);
+      this.labelScaleCity.TabIndex = 0;
+      this.labelScaleCity.Text = "Maßstab 1 :";
       // 
       // textBoxScaleCity
       // 
@@ -516,32 +510,32 @@ namespace AddressSearchClient
       this.textBoxScaleStreet.Text = "5000";
       this.textBoxScaleStreet.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
       // 
-      // label2
+      // labelScaleStreet
       // 
-      this.label2.AutoSize = true;
-      this.label2.Location = new System.Drawing.Point(16, 45);
-      this.label2.Name = "label2";
-      this.label2.Size = new System.Drawing.Size(63, 13);
-      this.label2.TabIndex = 2;
-      this.label2.Text = "Maßstab 1 :";
+      this.labelScaleStreet.AutoSize = true;
+      this.labelScaleStreet.Location = new System.Drawing.Point(16, 45);
+      this.labelScaleStreet.Name = "labelScaleStreet";
+      this.labelScaleStreet.Size = new System.Drawing.Size(63, 13);
+      this.labelScaleStreet.TabIndex = 2;
+      this.labelScaleStreet.Text = "Maßstab 1 :";
       // 
-      // label3
+      // labelScaleCityUse
       // 
-      this.label3.AutoSize = true;
-      this.label3.Location = new System.Drawing.Point(142, 19);
-      this.label3.Name = "label3";
-      this.label3.Size = new System.Drawing.Size(87, 13);
-      this.label3.TabIndex = 4;
-      this.label3.Text = "für die Ortssuche";
+      this.labelScaleCityUse.AutoSize = true;
+      this.labelScaleCityUse.Location = new System.Drawing.Point(142, 19);
+      this.labelScaleCityUse.Name = "labelScaleCityUse";
+      this.labelScaleCityUse.Size = new System.Drawing.Size(87, 13);
+      this.labelScaleCityUse.TabIndex = 4;
+      this.labelScaleCityUse.Text = "für die Ortssuche";
       // 
-      // label4
+      // labelScaleStreetUse
       // 
-      this.label4.AutoSize = true;
-      this.label4.Location = new System.Drawing.Point(142, 45);
-      this.label4.Name = "label4";
-      this.label4.Size = new System.Drawing.Size(151, 13);
-      this.label4.TabIndex = 5;
-      this.label4.Text = "für die Zentrierung auf Straßen";
+      this.labelScaleStreetUse.AutoSize = true;
+      this.labelScaleStreetUse.Location = new System.Drawing.Point(142, 45);
+      this.labelScaleStreetUse.Name = "labelScaleStreetUse";
+      this.labelScaleStreetUse.Size = new System.Drawing.Size(151, 13);
+      this.labelScaleStreetUse.TabIndex = 5;
+      this.labelScaleStreetUse.Text = "für die Zentrierung auf Straßen";
       // 
       // GpsDlgGazetteer
       // 
@@ -550,7 +544,7 @@ namespace AddressSearchClient
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
       this.ClientSize = new System.Drawing.Size(400, 346);
       this.Controls.Add(this.tabControl);
-      this.Controls.Add(this.button_fuzzy_search);
+      this.Controls.Add(this.buttonFuzzySearch);
       this.Controls.Add(this.buttonCancel);
       this.Controls.Add(this.buttonCenterTo);
       this.Controls.Add(this.buttonSearch);

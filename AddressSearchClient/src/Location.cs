@@ -8,7 +8,7 @@ namespace AddressSearchClient
         #region variables
         private double latitude = 0.0;
         private double longitude = 0.0;
-        private string cityname = "";
+        private string name = "";
         #endregion
 
         #region properties
@@ -29,8 +29,8 @@ namespace AddressSearchClient
         /// </summary>
         public string Name
         {
-            get { return this.cityname; }
-            set { this.cityname = value; }
+            get { return this.name; }
+            set { this.name = value; }
         }
         #endregion
     }

@@ -47,7 +47,7 @@ namespace SoldeVex.Tests
       Form dialog = OpenGazetteer(host);
       Assert.Equal(new[] { "Berlin|13.4|52.5", "Bernau bei Berlin|13.6|52.7" }, Search(dialog, "ber*").OrderBy(s => s));
       Assert.Equal("Results for search of 'ber*' - Number of places found: 2", host.StatusBarText);
-      Assert.Equal(new[] { "Neustadt|12.5|52.9", "Neustedt|12.6|53.0" }, Search(dialog, "Neustat", "button_fuzzy_search"));
+      Assert.Equal(new[] { "Neustadt|12.5|52.9", "Neustedt|12.6|53.0" }, Search(dialog, "Neustat", "buttonFuzzySearch"));
       Assert.Empty(Search(dialog, ""));
       Assert.Equal("Results for search of '' - Number of places found: 0", host.StatusBarText);
 
@@ -57,7 +57,7 @@ namespace SoldeVex.Tests
       ListView towns = Find<ListView>(dialog, "listViewCity");
       tabs.SelectedIndex = 1;
       Find<TextBox>(dialog, "textBoxName").Text = "Neustat";
-      Find<Button>(dialog, "button_fuzzy_search").PerformClick();
+      Find<Button>(dialog, "buttonFuzzySearch").PerformClick();
       Assert.Equal(2, towns.Items.Count);
       towns.SelectedItems.Clear();
       tabs.SelectedIndex = 1;
@@ -87,7 +87,7 @@ namespace SoldeVex.Tests
       string[] streets = Search(dialog, "friedrich*");
       Assert.Equal(new[] { "Friedrichstraße|13.39|52.51|1.8", "Friedrichstraße|13.39|52.52|1.1" }, streets.OrderBy(s => s));
       host.Editor.GpsScaleNumber = 25000;
-      Assert.Equal(2, Search(dialog, "Fridrichstrasse", "button_fuzzy_search").Length);
+      Assert.Equal(2, Search(dialog, "Fridrichstrasse", "buttonFuzzySearch").Length);
 
       ListView list = Find<ListView>(dialog, "listViewStreet");
       list.Items.Cast<ListViewItem>().ToList().ForEach(i => i.Selected = false);
