@@ -8,8 +8,8 @@ namespace SoldeVex.CaltaZo.DigitalElevation
 	public interface ITalnoVio2
 	{
 		/// <summary>
-		/// img0 and img1 are the tile's two grid coordinates at this zoom.
+		/// tileX and tileY are the tile's two grid coordinates at this zoom.
 		/// </summary>
-		Bitmap RetrieveContourLinesBitmap( int zoom, int img0, int img1, int iSmooth);
+		Bitmap RetrieveContourLinesBitmap( int zoom, int tileX, int tileY, int iSmooth);
 	}
 }

@@ -7,6 +7,6 @@ namespace TalnoVio
   {
     bool Connect(int mode, object parameters);
     void ResetCache();
-    Bitmap RetrieveHillshadedBitmap(int zoom, int img0, int img1);
+    Bitmap RetrieveHillshadedBitmap(int zoom, int tileX, int tileY);
   }
 }

@@ -34,7 +34,7 @@ namespace TalnoVio
     /// Half-transparent shading that darkens towards the tile's lower right, stronger at higher
     /// tile numbers.
     /// </summary>
-    public Bitmap RetrieveHillshadedBitmap(int zoom, int img0, int img1)
+    public Bitmap RetrieveHillshadedBitmap(int zoom, int tileX, int tileY)
     {
       if (m_cacheDirectory == null)
         return null;
@@ -42,23 +42,23 @@ namespace TalnoVio
       using (Graphics g = Graphics.FromImage(bitmap))
         for (int y = 0; y < 256; y += 4)
           for (int x = 0; x < 256; x += 4)
-            g.FillRectangle(new SolidBrush(Color.FromArgb(40 + (x + y + img0 + img1) % 80, 40, 40, 40)), x, y, 4, 4);
+            g.FillRectangle(new SolidBrush(Color.FromArgb(40 + (x + y + tileX + tileY) % 80, 40, 40, 40)), x, y, 4, 4);
       return bitmap;
     }
 
     /// <summary>
     /// Contour lines every 32 pixels, shifted by the tile numbers; iSmooth widens them.
     /// </summary>
-    public Bitmap RetrieveContourLinesBitmap(int zoom, int img0, int img1, int iSmooth)
+    public Bitmap RetrieveContourLinesBitmap(int zoom, int tileX, int tileY, int iSmooth)
     {
       if (m_cacheDirectory == null)
         return null;
       Bitmap bitmap = new Bitmap(256, 256);
       using (Graphics g = Graphics.FromImage(bitmap))
-        for (int y = (img0 + img1) % 32; y < 256; y += 32)
+        for (int y = (tileX + tileY) % 32; y < 256; y += 32)
           g.DrawLine(new Pen(Color.SaddleBrown, Math.Max(1, iSmooth)), 0, y, 255, y + 8);
       Hashtable tiles = DevelopersAid["Kacheln"] as Hashtable ?? (Hashtable)(DevelopersAid["Kacheln"] = new Hashtable());
-      tiles[String.Format("{0}-{1}-{2}", zoom, img0, img1)] = "Höhenlinien " + DateTime.Now.ToString("o");
+      tiles[String.Format("{0}-{1}-{2}", zoom, tileX, tileY)] = "Höhenlinien " + DateTime.Now.ToString("o");
       return bitmap;
     }
   }
