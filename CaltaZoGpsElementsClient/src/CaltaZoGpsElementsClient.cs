@@ -110,25 +110,25 @@ namespace CaltaZoGpsElementsClient
     #region New GpsElement-Interface Implementation
     ToolStripMenuItem IGpsElementClient2.GetToolStripMenu(ref bool fAddToMainMenu)
     {
-      var menuItemBase = new List<ToolStripItem>();
+      var menuItems = new List<ToolStripItem>();
 
       EventHandler onMenuItemClicked = new EventHandler(OnMenuItemClicked);
       ToolStripMenuItem menuItem;
 
       menuItem = new ToolStripMenuItem("&Wegpunktdatumskorrektur...", null, onMenuItemClicked);
       menuItem.Name = "WDK";
-      menuItemBase.Add(menuItem);
+      menuItems.Add(menuItem);
 
       menuItem = new ToolStripMenuItem("&Länge ausgewählter Tracks", null, onMenuItemClicked);
       menuItem.Name = "LAT";
-      menuItemBase.Add(menuItem);
+      menuItems.Add(menuItem);
 
       menuItem = new ToolStripMenuItem("Menüpunkt &3", null, onMenuItemClicked);
       menuItem.Name = "MP3";
-      menuItemBase.Add(menuItem);
+      menuItems.Add(menuItem);
 
       var menuMe = new ToolStripMenuItem("&Client");
-      menuMe.DropDownItems.AddRange(menuItemBase.ToArray());
+      menuMe.DropDownItems.AddRange(menuItems.ToArray());
       menuMe.DropDownOpening += OnMenuPopup;
       // Only the ToolStrip variant sets this flag. GetMenu leaves the caller's value as it is.
       fAddToMainMenu = false;
@@ -198,11 +198,11 @@ namespace CaltaZoGpsElementsClient
             var dlgTrackSelect = new GpsDlgTrackSelect(new ArrayList(gpsTracks.ToArray()));
             if (dlgTrackSelect.ShowDialog(m_gpsElementServer as IWin32Window) == DialogResult.OK)
             {
-              GpsTrack[] gpsTrack = dlgTrackSelect.GpsResult;
+              GpsTrack[] selectedTracks = dlgTrackSelect.GpsResult;
               // Each selected track gets its own message box.
-              if (gpsTrack != null)
+              if (selectedTracks != null)
               {
-                foreach (var selectedTrack in gpsTrack)
+                foreach (var selectedTrack in selectedTracks)
                 {
                   MessageBox.Show(m_gpsElementServer as IWin32Window,
                                    String.Format("Der Track '{1}' ist {0:F0} m lang!",
