@@ -43,13 +43,13 @@ namespace CaltaZoHoluxClient
     #region Members
 
     private IGpsElementServer m_gpsElementServer = null;
-    private bool m_fIsVolocityCapable = true;
+    private bool m_fIsVelocityCapable = true;
 
     private bool m_fShowVelocityWindow = false;
     private Color m_color = Color.Magenta;
     private string m_text = "HOLUX Geschwindigkeit";
     private GpsTrack m_gpsTrack = null;
-    Hashtable hashtable = new Hashtable();
+    private Hashtable m_velocityCapableTracks = new Hashtable();
 
     #endregion // Members
 
@@ -149,7 +149,7 @@ namespace CaltaZoHoluxClient
     {
       // The profile is offered only when the user switched it on and the current track holds speed
       // values.
-      get { return m_fShowVelocityWindow && m_fIsVolocityCapable; }
+      get { return m_fShowVelocityWindow && m_fIsVelocityCapable; }
     }
 
     int IGpsElementProfile.NumberOfDecimalDigits
@@ -195,23 +195,23 @@ namespace CaltaZoHoluxClient
         m_gpsTrack = value;
 
         // Is HOLUX data available?
-        object o = hashtable[m_gpsTrack.ID];
+        object o = m_velocityCapableTracks[m_gpsTrack.ID];
         // A missing key gives null, which fails this test and triggers the scan.
         if (o is bool) 
         { 
-          m_fIsVolocityCapable = (bool) o;
+          m_fIsVelocityCapable = (bool) o;
         } else 
         {
-          GpsTrackpoint gpsTrackpoint = m_gpsTrack.FirstTrackpoint; int p = 0;
+          GpsTrackpoint gpsTrackpoint = m_gpsTrack.FirstTrackpoint; int velocityCount = 0;
           while (gpsTrackpoint != null) 
           { 
-            if (Str.IsValid(gpsTrackpoint.Velocity)) p++;
+            if (Str.IsValid(gpsTrackpoint.Velocity)) velocityCount++;
             gpsTrackpoint = gpsTrackpoint.Next as GpsTrackpoint; 
           }
           // One valid speed value is enough; a track without trackpoints counts as having no speed
           // data.
-          m_fIsVolocityCapable = (p > 0);
-          hashtable[m_gpsTrack.ID] = m_fIsVolocityCapable;
+          m_fIsVelocityCapable = (velocityCount > 0);
+          m_velocityCapableTracks[m_gpsTrack.ID] = m_fIsVelocityCapable;
         }
       }
     }
@@ -267,7 +267,7 @@ namespace CaltaZoHoluxClient
             case ("GPA"): // Ein-/Ausblenden
               // The check mark mirrors the saved choice on every opening, and the item is usable
               // only with speed data and an open editor.
-              menuItem.Checked = m_fShowVelocityWindow; menuItem.Enabled = (m_fIsVolocityCapable && m_gpsElementServer.IGpsDataEditor != null);
+              menuItem.Checked = m_fShowVelocityWindow; menuItem.Enabled = (m_fIsVelocityCapable && m_gpsElementServer.IGpsDataEditor != null);
               break;
             default:
               menuItem.Enabled = true; 
@@ -280,7 +280,7 @@ namespace CaltaZoHoluxClient
           switch (menuItem.Name)
           {
             case ("GPA"): // Ein-/Ausblenden
-              (menuItem as ToolStripMenuItem).Checked = m_fShowVelocityWindow; (menuItem as ToolStripMenuItem).Enabled = (m_fIsVolocityCapable && m_gpsElementServer.IGpsDataEditor != null);
+              (menuItem as ToolStripMenuItem).Checked = m_fShowVelocityWindow; (menuItem as ToolStripMenuItem).Enabled = (m_fIsVelocityCapable && m_gpsElementServer.IGpsDataEditor != null);
               break;
             default:
               if (menuItem is ToolStripMenuItem) (menuItem as ToolStripMenuItem).Enabled = true;
