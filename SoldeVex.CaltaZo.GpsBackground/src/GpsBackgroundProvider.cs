@@ -51,7 +51,6 @@ namespace SoldeVex.CaltaZo.GpsBackground {
         public virtual Image GpsGetBitmapExact(string xmlDocument, int hwnd,
             int canvasWidth, int canvasHeight, double utmNorth, double utmWest, double utmSouth, double utmEast) {
             Assembly myAssembly = Assembly.GetExecutingAssembly();
-            AssemblyName myName = myAssembly.GetName();
             // Rotates through the bundled images on each call, ignoring the area; the static index
             // is shared by all instances and is not synchronized, so concurrent calls may repeat
             // an image.
