@@ -13,44 +13,44 @@ namespace SoldeVex.CaltaZo.Database
 		private static string s_startDocument;
 		private static string s_waypoints;
 		private static string s_trackStart;
-		private static string s_trackStart00;
-		private static string s_trackStart01;
-		private static string s_trackStart02;
-		private static string s_trackStart03;
-		private static string s_trackStart04;
-		private static string s_trackStart05;
-		private static string s_trackStart06;
-		private static string s_trackStart07;
-		private static string s_trackStart08;
-		private static string s_trackStart10;
-		private static string s_trackStart11;
-		private static string s_trackStart12;
-		private static string s_trackStart13;
-		private static string s_trackStart14;
-		private static string s_trackStart15;
-		private static string s_trackStart16;
-		private static string s_trackStart17;
-		private static string s_trackStart18;
-		private static string s_trackStart20;
-		private static string s_trackStart21;
-		private static string s_trackStart22;
-		private static string s_trackStart23;
-		private static string s_trackStart24;
-		private static string s_trackStart25;
-		private static string s_trackStart26;
-		private static string s_trackStart27;
-		private static string s_trackStart28;
-		private static string s_trackStart29;
-		private static string s_trackStart30;
-		private static string s_trackStart31;
-		private static string s_trackStart32;
-		private static string s_trackStart33;
-		private static string s_trackStart34;
+		private static string s_trackpoint00;
+		private static string s_trackpoint01;
+		private static string s_trackpoint02;
+		private static string s_trackpoint03;
+		private static string s_trackpoint04;
+		private static string s_trackpoint05;
+		private static string s_trackpoint06;
+		private static string s_trackpoint07;
+		private static string s_trackpoint08;
+		private static string s_trackpoint10;
+		private static string s_trackpoint11;
+		private static string s_trackpoint12;
+		private static string s_trackpoint13;
+		private static string s_trackpoint14;
+		private static string s_trackpoint15;
+		private static string s_trackpoint16;
+		private static string s_trackpoint17;
+		private static string s_trackpoint18;
+		private static string s_trackpoint20;
+		private static string s_trackpoint21;
+		private static string s_trackpoint22;
+		private static string s_trackpoint23;
+		private static string s_trackpoint24;
+		private static string s_trackpoint25;
+		private static string s_trackpoint26;
+		private static string s_trackpoint27;
+		private static string s_trackpoint28;
+		private static string s_trackpoint29;
+		private static string s_trackpoint30;
+		private static string s_trackpoint31;
+		private static string s_trackpoint32;
+		private static string s_trackpoint33;
+		private static string s_trackpoint34;
 		/// <summary>
-		/// Goes after every numbered track piece when the document is built.
+		/// Goes after every trackpoint piece when the document is built.
 		/// </summary>
 		private static string s_trackEnd;
-		private static string s_objects;
+		private static string s_endDocument;
 
 		/// <summary>
 		/// Builds the whole document on every read by joining the pieces, so each access returns a
@@ -60,8 +60,8 @@ namespace SoldeVex.CaltaZo.Database
 		{
 			// String concatenation in C# treats a null piece as empty, so a piece that was never
 			// set is silently left out rather than throwing. The order here is the order in the
-			// document: start, waypoints, track opening, the numbered track pieces, track end,
-			// objects.
+			// document: start, waypoints, track opening, the trackpoints, track end, end of
+			// document.
 			get {
 				//
 				// Predefined XML-dokument för att ladda databas
@@ -72,42 +72,42 @@ namespace SoldeVex.CaltaZo.Database
 					s_waypoints +
 					s_trackStart +
 
-					s_trackStart00 +
-					s_trackStart01 +
-					s_trackStart02 +
-					s_trackStart03 +
-					s_trackStart04 +
-					s_trackStart05 +
-					s_trackStart06 +
-					s_trackStart07 +
-					s_trackStart08 +
-					s_trackStart10 +
-					s_trackStart11 +
-					s_trackStart12 +
-					s_trackStart13 +
-					s_trackStart14 +
-					s_trackStart15 +
-					s_trackStart16 +
-					s_trackStart17 +
-					s_trackStart18 +
-					s_trackStart20 +
-					s_trackStart21 +
-					s_trackStart22 +
-					s_trackStart23 +
-					s_trackStart24 +
-					s_trackStart25 +
-					s_trackStart26 +
-					s_trackStart27 +
-					s_trackStart28 +
-					s_trackStart29 +
-					s_trackStart30 +
-					s_trackStart31 +
-					s_trackStart32 +
-					s_trackStart33 +
-					s_trackStart34 +
+					s_trackpoint00 +
+					s_trackpoint01 +
+					s_trackpoint02 +
+					s_trackpoint03 +
+					s_trackpoint04 +
+					s_trackpoint05 +
+					s_trackpoint06 +
+					s_trackpoint07 +
+					s_trackpoint08 +
+					s_trackpoint10 +
+					s_trackpoint11 +
+					s_trackpoint12 +
+					s_trackpoint13 +
+					s_trackpoint14 +
+					s_trackpoint15 +
+					s_trackpoint16 +
+					s_trackpoint17 +
+					s_trackpoint18 +
+					s_trackpoint20 +
+					s_trackpoint21 +
+					s_trackpoint22 +
+					s_trackpoint23 +
+					s_trackpoint24 +
+					s_trackpoint25 +
+					s_trackpoint26 +
+					s_trackpoint27 +
+					s_trackpoint28 +
+					s_trackpoint29 +
+					s_trackpoint30 +
+					s_trackpoint31 +
+					s_trackpoint32 +
+					s_trackpoint33 +
+					s_trackpoint34 +
 
 					s_trackEnd +
-					s_objects;
+					s_endDocument;
 			}
 		}
 	}
