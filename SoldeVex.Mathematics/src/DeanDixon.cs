@@ -100,7 +100,7 @@ namespace SoldeVex.Mathematics
         /// <summary>
         /// Uses the population form, dividing by n rather than n - 1. An empty list yields NaN.
         /// </summary>
-        public double Mitttelwert(out double mf)
+        public double Mittelwert(out double mf)
         {
             double m = 0.0;
             mf = 0.0;

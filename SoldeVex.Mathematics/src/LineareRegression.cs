@@ -127,7 +127,7 @@ namespace SoldeVex.Mathematics
         mittelwertY /= anzPoints;
         mittelwertX /= anzPoints;
 
-        double sumX = 0;
+        double sumXY = 0;
         double sumSqX = 0;
         double sumSqY = 0;
 
@@ -142,12 +142,12 @@ namespace SoldeVex.Mathematics
           sumSqX += entfernungX * entfernungX;
 
           // Summe der Entfernungen X * Y
-          sumX += entfernungX * entfernungY;
+          sumXY += entfernungX * entfernungY;
         }
         
         // This is Pearson's r. If every Y or every X is equal, the division is by zero and the
         // result is NaN.
-        m_korrelationskoeffizient = sumX / Math.Sqrt(sumSqX * sumSqY);
+        m_korrelationskoeffizient = sumXY / Math.Sqrt(sumSqX * sumSqY);
 
         return true;
       }

@@ -191,10 +191,9 @@ namespace SoldeVex.Mathematics
         /// 0-based index of element (i, j), 1-based and with j &lt;= i, in a row-packed lower
         /// triangle; for example (3, 2) gives 3*2/2 + 2 - 1 = 4.
         /// </summary>
-        private static int IN(int i, int j)
+        private static int PackedIndex(int i, int j)
         {
-            int ergebnis = i * (i - 1) / 2 + j - 1;
-            return ergebnis;
+            return i * (i - 1) / 2 + j - 1;
         }
 
         /// <summary>
@@ -208,27 +207,27 @@ namespace SoldeVex.Mathematics
             int kk;
             for (int i = 1; i <= n; i++)
             {
-                kk = IN(i, i);
+                kk = PackedIndex(i, i);
                 temp = mat[kk];
                 if (Math.Abs(temp) < 1.0E-010)
                     return false;
                 mat[kk] = 1;
                 for (int j = i; j <= ng; j++)
-                    mat[IN(j, i)] /= temp;
+                    mat[PackedIndex(j, i)] /= temp;
                 for (int j = 1; j <= ng; j++)
                     if (j != i)
                     {
                         if (j < i)
-                            temp = mat[IN(i, j)];
+                            temp = mat[PackedIndex(i, j)];
                         else
-                            temp = mat[IN(j, i)] / mat[kk];
+                            temp = mat[PackedIndex(j, i)] / mat[kk];
                         for (int k = j; k <= ng; k++)
                             if (i < k)
-                                mat[IN(k, j)] -= temp * mat[IN(k, i)];
+                                mat[PackedIndex(k, j)] -= temp * mat[PackedIndex(k, i)];
                             else if (i == k)
-                                mat[IN(k, j)] = -temp * mat[kk];
+                                mat[PackedIndex(k, j)] = -temp * mat[kk];
                             else
-                                mat[IN(k, j)] += temp * mat[IN(i, k)] * mat[kk];
+                                mat[PackedIndex(k, j)] += temp * mat[PackedIndex(i, k)] * mat[kk];
                     }
             }
             return true;
