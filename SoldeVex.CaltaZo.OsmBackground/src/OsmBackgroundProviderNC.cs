@@ -99,8 +99,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
 		{
 			// The name is kept even if the service does not accept it; only acceptance is logged.
 			m_crsName = crsName;
-			bool b = m_osmBackgroundProviderService.GpsSetCoordinateSystemName(crsName);
-			if (b)
+			if (m_osmBackgroundProviderService.GpsSetCoordinateSystemName(crsName))
 			{
 				log.Info("Koordinatensystemname wurde gesetzt zu: " + crsName);
 			}
@@ -143,8 +142,6 @@ namespace SoldeVex.CaltaZo.OsmBackground
 		void IGpsBackgroundProviderAdditionalData.GpsIgnoreChanges()
 		{
 		}
-
-		private Hashtable DevelopersAid = new Hashtable();
 
 		string IGpsBackgroundProviderAdditionalData.GpsInitialXmlData
 		{
@@ -222,16 +219,14 @@ namespace SoldeVex.CaltaZo.OsmBackground
 
 		ReturnCode IGpsBackgroundProviderPrintAware.GpsGetPrinterBitmap(String xmlDocument, object userdata, int hwnd, int canvasWidth, int canvasHeight, int utmZone, double utmNorth, double utmWest, double utmSouth, double utmEast)
 		{
-			Exception ex;
 			try
 			{
 				// Same ordering as the async path: userdata is stored before the map call.
 				m_osmBackgroundProviderService.Userdata = userdata;
 				return m_osmBackgroundProviderService.osmBackgroundProviderGetMapCall(xmlDocument, hwnd, canvasWidth, canvasHeight, utmZone, utmNorth, utmWest, utmSouth, utmEast);
 			}
-			catch (Exception exc)
+			catch (Exception ex)
 			{
-				ex = exc;
 				log.Error(MethodInfo.GetCurrentMethod().Name, ex);
 				// On the print path an exception becomes an error ReturnCode carrying its message
 				// instead of propagating to the host.

@@ -20,7 +20,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
     /// type of element 0. After a normal run it is {image path or null, canvasWidth, canvasHeight,
     /// imposm file or null}. After an exception it is {ReturnCode}.
     /// </summary>
-    delegate object[] CallMapnikRendererWorkerProcess(int callerId, string workingDirectory, int canvasWidth, int canvasHeight, string projection, string requestBBox); // Địnhj nghĩa 1 delegate hàm callMapnikProcess trả về 1 object array
+    delegate object[] CallMapnikRendererWorkerProcess(int callerId, string workingDirectory, int canvasWidth, int canvasHeight, string projection, string requestBBox);
 
     /// <summary>
     /// The OsmBackgrounProvider Server
@@ -42,7 +42,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
         /// <summary>
         /// Set by GpsSetCoordinateSystemName. While it is null, no imposm style file is chosen.
         /// </summary>
-        private Projection m_mercator = null;
+        private Projection m_projection = null;
 
         private string m_crsName = null;
 
@@ -51,7 +51,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
         private string  m_gpsImageCallbackName             = null;  // Identifies the client's image callback
         private string  m_gpsErrorCallbackName             = null;  // Identifies the client's error callback
 
-        private string m_xmlDocument = null; // Szöveg
+        private string m_xmlDocument = null;
         private readonly string m_initialXmlData = null;
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
             m_crsName = crsName;
             
             // Returns true without checking the created projection.
-            m_mercator = Projection.Create(m_crsName);
+            m_projection = Projection.Create(m_crsName);
 
             return true;
         }
@@ -185,10 +185,10 @@ namespace SoldeVex.CaltaZo.OsmBackground
         /// <param name="canvasWidth">Width of the requested image in pixels</param>
         /// <param name="canvasHeight">Height of the requested image in pixels</param>
         /// <param name="utmZone">Das UTM Zone UTM-Koordinatensystem</param>
-        /// <param name="utmNorth">Upper latitude of calculated bounding box (DIEM = GPS.North)</param>
-        /// <param name="utmWest">Left longitude of calculated bounding box (DIEM = GPS.West)</param>
-        /// <param name="utmSouth">Lower latitude of calculated bounding box (DIEM = GPS.South)</param>
-        /// <param name="utmEast">Right longitude of calculated bounding box (DIEM = GPS.East)</param>
+        /// <param name="utmNorth">Upper latitude of calculated bounding box</param>
+        /// <param name="utmWest">Left longitude of calculated bounding box</param>
+        /// <param name="utmSouth">Lower latitude of calculated bounding box</param>
+        /// <param name="utmEast">Right longitude of calculated bounding box</param>
         /// <returns>Ergebnis-Code</returns>
         public ReturnCode osmBackgroundProviderGetMapCall(string xmlDocument, int hwnd, int canvasWidth, int canvasHeight, int? utmZone, double utmNorth, double utmWest, double utmSouth, double utmEast)
         {
@@ -317,7 +317,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
                 string osmMap      = Environment.GetEnvironmentVariable("CALTAZO_OSM_PATH");
                 // Without the projection the scale cannot be computed, so no imposm file is
                 // chosen.
-                if (osmMap != null && m_mercator != null)
+                if (osmMap != null && m_projection != null)
                 {
                     string dirOsmMapnik = Path.Combine(osmMap, relPath);
                     if (Directory.Exists(dirOsmMapnik))
@@ -350,7 +350,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
                             // is divided by the projection scale at the bbox centre. Example: 1000
                             // units over 500 px wide and 500 units over 250 px high gives 2 + 2 =
                             // 4. At ScaleAt = 1 that makes 1885 * 4 = 7540.
-                            double mScaleDenominator = 1885.0 * (xSpan + ySpan) / m_mercator.ScaleAt(0.5*(BBoxVal[2] + BBoxVal[0]), 0.5 * (BBoxVal[3] + BBoxVal[1]));
+                            double mScaleDenominator = 1885.0 * (xSpan + ySpan) / m_projection.ScaleAt(0.5*(BBoxVal[2] + BBoxVal[0]), 0.5 * (BBoxVal[3] + BBoxVal[1]));
 
                             string dstFile = null;
                             foreach (string file in files)
@@ -373,8 +373,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
                                         // current culture.
                                         if (strLine.Contains("ENTITY"))
                                         {
-                                            int index;
-                                            if ((index = strLine.IndexOf("min_scaleNumber")) != -1)
+                                            if (strLine.IndexOf("min_scaleNumber") != -1)
                                             {
                                                 string[] strValues = strLine.Split("\"".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                                                 double val;
@@ -384,7 +383,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
                                                     ++scaleCount;
                                                 }
                                             }
-                                            else if ((index = strLine.IndexOf("max_scaleNumber")) != -1)
+                                            else if (strLine.IndexOf("max_scaleNumber") != -1)
                                             {
                                                 string[] strValues = strLine.Split("\"".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                                                 double val;
@@ -394,7 +393,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
                                                     ++scaleCount;
                                                 }
                                             }
-                                            else if ((index = strLine.IndexOf("text_status")) != -1)
+                                            else if (strLine.IndexOf("text_status") != -1)
                                             {
                                                 string[] strValues = strLine.Split("\"".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                                                 status = strValues[1];
@@ -441,8 +440,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
                                                 {
                                                     if (strLine.Contains("ENTITY"))
                                                     {
-                                                        int index;
-                                                        if ((index = strLine.IndexOf("text_status")) != -1)
+                                                        if (strLine.IndexOf("text_status") != -1)
                                                         {
                                                             string[] strValues = strLine.Split("\"".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                                                             // The pieces are rejoined without separators and
@@ -492,8 +490,8 @@ namespace SoldeVex.CaltaZo.OsmBackground
                     int managedThreadId = Thread.CurrentThread.ManagedThreadId;
                     // The image name is Mapnik_<thread id>_<milliseconds since midnight>.png.
                     // Thread 12 at 01:00:00.250 gives Mapnik_12_3600250.png.
-                    TimeSpan DiemTimeSpan = DateTime.Now - DateTime.Today;
-                    responseImage = computeMapnikImagePath() + @"\Mapnik_" + managedThreadId.ToString() + "_" + ((long)DiemTimeSpan.TotalMilliseconds).ToString() + ".png";
+                    TimeSpan sinceMidnight = DateTime.Now - DateTime.Today;
+                    responseImage = computeMapnikImagePath() + @"\Mapnik_" + managedThreadId.ToString() + "_" + ((long)sinceMidnight.TotalMilliseconds).ToString() + ".png";
                     log.Debug("responseImage: " + responseImage);
 
                     string imageArgs = canvasWidth.ToString() + " " + canvasHeight.ToString() + " " + '\"' + responseImage + '\"'; // Bildausdehnung
@@ -536,26 +534,26 @@ namespace SoldeVex.CaltaZo.OsmBackground
                             string[] lines = mapnikOut.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                             foreach (string line in lines)
                             {
-                                SizeF htmlSize = gfx.MeasureString(line, drawFont);
-                                maxWidth = Math.Max(maxWidth, htmlSize.Width);
-                                totalHeight += htmlSize.Height;
+                                SizeF lineSize = gfx.MeasureString(line, drawFont);
+                                maxWidth = Math.Max(maxWidth, lineSize.Width);
+                                totalHeight += lineSize.Height;
                             }
                             // The text block is centred. The first DrawString coordinate is
                             // canvasWidth / 2 and the second starts at (canvasHeight -
                             // totalHeight) / 2, stepping by the average line height. On a 400x300
                             // canvas with 3 lines totalling 45 px, the lines are placed at 200
                             // across and 127.5, 142.5 and 157.5 down.
-                            float y = canvasWidth / 2;
-                            float x = (canvasHeight - totalHeight) / 2;
-                            float lineHeigth = totalHeight / lines.Length;
+                            float x = canvasWidth / 2;
+                            float y = (canvasHeight - totalHeight) / 2;
+                            float lineHeight = totalHeight / lines.Length;
                             foreach (string line in lines)
                             {
                                 StringFormat sf = new StringFormat();
                                 sf.LineAlignment = StringAlignment.Center;
                                 sf.Alignment = StringAlignment.Center;
-                                gfx.DrawString(line, drawFont, Brushes.Black, y, x , sf);
+                                gfx.DrawString(line, drawFont, Brushes.Black, x, y, sf);
                                 sf.Dispose();
-                                x += lineHeigth;
+                                y += lineHeight;
                             }
                             bmp.Save(responseImage);
                             drawFont.Dispose();
@@ -700,7 +698,7 @@ namespace SoldeVex.CaltaZo.OsmBackground
                 utmZone = (int)Math.Floor(utmWest / 1000000);//  das Zone muss nach UTM transformiert werden// in http://de.wikipedia.org/wiki/Universale_Transversale_Mercatorprojektion
             log.Debug("utmZone: " + utmZone.Value.ToString());
 
-            double westUtmMF    = Math.Round(utmWest  - (utmZone.Value*1000000), 2); // Die Koordinatenanfahabe
+            double westUtmMF    = Math.Round(utmWest  - (utmZone.Value*1000000), 2);
             double southUtmMF   = Math.Round(utmSouth, 2);
 
             double eastUtmMF    = Math.Round(utmEast  - (utmZone.Value*1000000), 2);
@@ -752,23 +750,17 @@ namespace SoldeVex.CaltaZo.OsmBackground
                 xmlDocument += xmlWriter.OpenTag("Copyright");
 
                 xmlDocument += xmlWriter.OpenTag("Screen");
-                string line1_100 = "Local PostgreSQL/PostGIS Database (Mapnik)";
-                xmlDocument += xmlWriter.InlineTag("line", line1_100);
+                xmlDocument += xmlWriter.InlineTag("line", "Local PostgreSQL/PostGIS Database (Mapnik)");
                 // Screen lines carry the link markup in braces, while the Printer lines below use
                 // plain text.
-                string line2_100 = "Data: (C) {OpenStreetMap{http://www.openstreetmap.com}} contributors";
-                xmlDocument += xmlWriter.InlineTag("line", line2_100);
-                string line3_100 = "Level: NASA SRTM V2, PD License";
-                xmlDocument += xmlWriter.InlineTag("line", line3_100);
+                xmlDocument += xmlWriter.InlineTag("line", "Data: (C) {OpenStreetMap{http://www.openstreetmap.com}} contributors");
+                xmlDocument += xmlWriter.InlineTag("line", "Level: NASA SRTM V2, PD License");
                 xmlDocument += xmlWriter.CloseTag();
 
                 xmlDocument += xmlWriter.OpenTag("Printer");
-                string line1_600 = "Local PostgreSQL/PostGIS Database (Mapnik)";
-                xmlDocument += xmlWriter.InlineTag("line", line1_600);
-                string line2_600 = "Data: (C) OpenStreetMap contributors";
-                xmlDocument += xmlWriter.InlineTag("line", line2_600);
-                string line3_600 = "Level: NASA SRTM V2, PD License";
-                xmlDocument += xmlWriter.InlineTag("line", line3_600);
+                xmlDocument += xmlWriter.InlineTag("line", "Local PostgreSQL/PostGIS Database (Mapnik)");
+                xmlDocument += xmlWriter.InlineTag("line", "Data: (C) OpenStreetMap contributors");
+                xmlDocument += xmlWriter.InlineTag("line", "Level: NASA SRTM V2, PD License");
                 xmlDocument += xmlWriter.CloseTag();
 
                 xmlDocument += xmlWriter.CloseTag();
@@ -809,8 +801,6 @@ namespace SoldeVex.CaltaZo.OsmBackground
                 log.Error("InvokeErrorCallback reports a call with invalid arguments (null)");
             }
         }
-
-        private Hashtable m_developersAid = new Hashtable();
 
     }
 }
