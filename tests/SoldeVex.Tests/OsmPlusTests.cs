@@ -137,7 +137,7 @@ namespace SoldeVex.Tests
       MainForm.CallLate(plus, "IGpsBackgroundProviderAsync", "GpsSetImageCallback", receiver, "Callback");
       Func<string, object> field = name => typeof(OsmDatabasePlusHillshadingTiles).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(plus);
       MethodInfo callback = typeof(OsmDatabasePlusHillshadingTiles).GetMethod("InternalImageCallback", BindingFlags.Instance | BindingFlags.NonPublic);
-      Hashtable imageList = (Hashtable)field("ImageList");
+      Hashtable imageList = (Hashtable)field("m_requestImages");
       imageList["100"] = new Pair<Image, string>[3];
       imageList["200"] = new Pair<Image, string>[3];
       object userdata = new object[] { "200", 7 };

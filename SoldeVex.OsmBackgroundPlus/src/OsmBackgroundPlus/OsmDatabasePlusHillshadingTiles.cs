@@ -22,7 +22,6 @@ namespace SoldeVex.OsmBackgroundPlus
     private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
 		public const string ImplementedCategoriesGuid = "{8422AF4F-C66A-43e0-A7E1-1D50F631661A}";
-    private List<string[]> m_listOfBackgroundProvider = new List<string[]>();
 
 		#region iGpsBackgroundProviderAdditionalData Members
 
@@ -62,9 +61,7 @@ namespace SoldeVex.OsmBackgroundPlus
 		/// <summary>
 		/// Request key (tick string) -&gt; Pair&lt;Image, string&gt;[3], one slot per manager.
 		/// </summary>
-		private Hashtable ImageList = new Hashtable();
-
-		private Hashtable DevelopersAid = new Hashtable();
+		private Hashtable m_requestImages = new Hashtable();
 
 		public OsmDatabasePlusHillshadingTiles()
 		{
@@ -89,8 +86,8 @@ namespace SoldeVex.OsmBackgroundPlus
 		{
 			object[] userdataArr = userdata as object[];
 			string imageKey = userdataArr[0] as string;
-			Pair<Image, string>[] images = ImageList[imageKey] as Pair<Image, string>[];
-			// A key that is no longer in ImageList has already been cleaned up by a newer request,
+			Pair<Image, string>[] images = m_requestImages[imageKey] as Pair<Image, string>[];
+			// A key that is no longer in m_requestImages has already been cleaned up by a newer request,
 			// so a late image for it is only disposed (final else branch).
 			if (images != null)
 			{
@@ -112,7 +109,7 @@ namespace SoldeVex.OsmBackgroundPlus
 					if (System.Environment.GetEnvironmentVariable("CALTAZO_DEBUG") == "JA")
 					{
 						images[0].First.Save(@"C:\temp\image0.png");
-						images[1].First.Save(@"C:\temp\image1.png");
+						images[1].First.Save(@"C:\temp\oldImage.png");
 						if (images[2] != null && images[2].First!=null) images[2].First.Save(@"C:\temp\image2.png");
 					}
 
@@ -120,13 +117,13 @@ namespace SoldeVex.OsmBackgroundPlus
           {
             // Layer order matters. The street map is copied as the base, hillshading goes over it,
             // and text goes on top.
-            Image image_temp = new Bitmap(images[0].First);
-            System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(image_temp);
+            Image composite = new Bitmap(images[0].First);
+            System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(composite);
             graphics.DrawImage(images[1].First, new Point(0, 0));
             if (showText && images[2].First != null) graphics.DrawImage(images[2].First, new Point(0, 0));
             graphics.Dispose();
 
-            if (image_temp != null)
+            if (composite != null)
             {
               if (m_theCaller != null && m_imageCallbackName != null)
               {
@@ -154,9 +151,9 @@ namespace SoldeVex.OsmBackgroundPlus
                         {
                           foreach (System.Xml.XmlNode node in node2.ChildNodes)
                           {
-                            System.Xml.XmlNode node_ = xmlDocument1.CreateNode(System.Xml.XmlNodeType.Element, node.Name, null);
-                            node_.InnerText = node.InnerText;
-                            node1.AppendChild(node_);
+                            System.Xml.XmlNode copiedNode = xmlDocument1.CreateNode(System.Xml.XmlNodeType.Element, node.Name, null);
+                            copiedNode.InnerText = node.InnerText;
+                            node1.AppendChild(copiedNode);
                           }
                         }
                       }
@@ -173,10 +170,10 @@ namespace SoldeVex.OsmBackgroundPlus
 
                 // The composite goes to the caller together with its original userdata. If there
                 // is no image callback, it is disposed below instead.
-                m_theCaller.GetType().InvokeMember(m_imageCallbackName, System.Reflection.BindingFlags.InvokeMethod, null, m_theCaller, new object[] { image_temp,userdataArr[1],newXmlDocument });
+                m_theCaller.GetType().InvokeMember(m_imageCallbackName, System.Reflection.BindingFlags.InvokeMethod, null, m_theCaller, new object[] { composite,userdataArr[1],newXmlDocument });
               }
               else
-                image_temp.Dispose();
+                composite.Dispose();
             }
           }
           catch (Exception exc)
@@ -186,12 +183,12 @@ namespace SoldeVex.OsmBackgroundPlus
 				}
 
 				// autocleanup
-				lock (ImageList)
+				lock (m_requestImages)
 				{
 					try
 					{
 						List<string> keysToRemove = new List<string>();
-						foreach (string savedKey in ImageList.Keys)
+						foreach (string savedKey in m_requestImages.Keys)
 						{
 							// Keys are tick counts as strings. At equal length they sort like the
 							// numbers, so a smaller key is an older request whose layer images are
@@ -199,16 +196,16 @@ namespace SoldeVex.OsmBackgroundPlus
 							// arrives.
 							if (String.Compare(savedKey, imageKey) < 0)
 							{
-                images = ImageList[savedKey] as Pair<Image, string>[];
+                images = m_requestImages[savedKey] as Pair<Image, string>[];
 								if (images != null)
 								{
-                  foreach(Pair<Image,string> image1 in images)
-                    if (image1!=null && image1.First != null) image1.First.Dispose();
+                  foreach(Pair<Image,string> oldImage in images)
+                    if (oldImage!=null && oldImage.First != null) oldImage.First.Dispose();
 								}
 								keysToRemove.Add(savedKey);
 							}
 						}
-						foreach (string key in keysToRemove) ImageList.Remove(key);
+						foreach (string key in keysToRemove) m_requestImages.Remove(key);
 					}
 					catch (Exception exc)
 					{
@@ -264,7 +261,7 @@ namespace SoldeVex.OsmBackgroundPlus
       // The key must also reach the callback, so it travels as the first element of the wrapped
       // userdata.
       string imageKey = DateTime.Now.Ticks.ToString();
-      lock (ImageList) ImageList[imageKey] = new Pair<Image, string>[3];
+      lock (m_requestImages) m_requestImages[imageKey] = new Pair<Image, string>[3];
       object userdataObj = new object[] { imageKey, userdata };
       foreach (OsmBackgroundProviderManager obpm in m_obpmList)
       {
@@ -275,9 +272,9 @@ namespace SoldeVex.OsmBackgroundPlus
 		void IGpsBackgroundProviderAsync.GpsGetBitmapExactAsync(string xmlDocument, object userdata, int hwnd, int canvasWidth, int canvasHeight, double utmNorth, double utmWest, double utmSouth, double utmEast)
 		{
 			string imageKey = DateTime.Now.Ticks.ToString();
-			lock (ImageList) ImageList[imageKey] = new Pair<Image, string>[3];
+			lock (m_requestImages) m_requestImages[imageKey] = new Pair<Image, string>[3];
 			object userdataObj = new object[] { imageKey, userdata };
-      int cnt = 0;
+      int localProviderCount = 0;
 			foreach (OsmBackgroundProviderManager obpm in m_obpmList)
 			{
 				// After GpsSetAdditionalData both local-database managers carry this GUID. With
@@ -287,8 +284,8 @@ namespace SoldeVex.OsmBackgroundPlus
 				{
 					if (!m_fTexteAnzeigen)
 					{
-						cnt++;
-						if (cnt == 2) break;
+						localProviderCount++;
+						if (localProviderCount == 2) break;
 					}
 				}
 				obpm.GpsGetBitmapExactAsync(xmlDocument, userdataObj, hwnd, canvasWidth, canvasHeight, utmNorth, utmWest, utmSouth, utmEast);
@@ -320,17 +317,17 @@ namespace SoldeVex.OsmBackgroundPlus
 			try
 			{
 				string imageKey = DateTime.Now.Ticks.ToString();
-				lock (ImageList) ImageList[imageKey] = new Pair<Image, string>[3];
+				lock (m_requestImages) m_requestImages[imageKey] = new Pair<Image, string>[3];
 				object userdataObj = new object[] { imageKey, userdata };
-        int cnt = 0;
+        int localProviderCount = 0;
 				foreach (OsmBackgroundProviderManager obpm in m_obpmList)
 				{
 					if (obpm.GpsGuid.ToLower() == "f12f60b4-43b1-493f-996d-df25ad691f35")
 					{
 						if (!m_fTexteAnzeigen)
 						{
-							cnt++;
-							if (cnt == 2) break;
+							localProviderCount++;
+							if (localProviderCount == 2) break;
 						}
 					}
 					obpm.GpsGetBitmapExactAsyncZ(xmlDocument, userdataObj, hwnd, canvasWidth, canvasHeight, utmZone, utmNorth, utmWest, utmSouth, utmEast);
@@ -343,9 +340,9 @@ namespace SoldeVex.OsmBackgroundPlus
 				for (int i=0;i<limitInSeconds*1000/sleepInterval;i++)
 				{
 					System.Threading.Thread.Sleep(sleepInterval);
-					lock(ImageList)
+					lock(m_requestImages)
 					{
-						Pair<Image, string>[] images = ImageList[imageKey] as Pair<Image, string>[];
+						Pair<Image, string>[] images = m_requestImages[imageKey] as Pair<Image, string>[];
 						if (images != null)
 						{
 							if (images[0] != null && images[1] != null && (!m_fTexteAnzeigen || images[2]!=null))
@@ -357,16 +354,16 @@ namespace SoldeVex.OsmBackgroundPlus
 								else
 								{
 									// autocleanup
-									lock (ImageList)
+									lock (m_requestImages)
 									{
 										try
 										{
 											List<string> keysToRemove = new List<string>();
-											foreach (string savedKey in ImageList.Keys)
+											foreach (string savedKey in m_requestImages.Keys)
 											{
 												if (String.Compare(savedKey, imageKey) < 0)
 												{
-													Pair<Image, string>[] oldImages = ImageList[savedKey] as Pair<Image, string>[];
+													Pair<Image, string>[] oldImages = m_requestImages[savedKey] as Pair<Image, string>[];
 													if (oldImages != null)
 													{
 														foreach (Pair<Image,string> image in oldImages) if (image!=null && image.First != null) image.First.Dispose();
@@ -374,7 +371,7 @@ namespace SoldeVex.OsmBackgroundPlus
 													keysToRemove.Add(savedKey);
 												}
 											}
-											foreach (string key in keysToRemove) ImageList.Remove(key);
+											foreach (string key in keysToRemove) m_requestImages.Remove(key);
 										}
 										catch (Exception exc)
 										{
@@ -434,14 +431,14 @@ namespace SoldeVex.OsmBackgroundPlus
 					sb.Append(xsw.InlineTag("Description", "Von Mapnik gezeichnete Karte aus einer lokalen Datenbank, mit Schummerung."));
 
           sb.Append(xsw.OpenTag("Copyright"));
-          string[] arr = new string[] {
+          string[] copyrightLines = new string[] {
             "Local PostgreSQL Server",
             "OpenStreetMap Data License: CCA-ShareAlike 2.0",
             "Level: NASA SRTM 3\" Grid, PD License",
             "Plus: OpenStreetMap Hill Shading"
           };
-          foreach(string s in arr)
-    					sb.Append(xsw.InlineTag("line",s));
+          foreach(string line in copyrightLines)
+    					sb.Append(xsw.InlineTag("line",line));
           sb.Append(xsw.CloseTag());
 
           sb.Append(xsw.OpenTag("ToolTipText"));
@@ -596,7 +593,6 @@ namespace SoldeVex.OsmBackgroundPlus
       }
     }
 
-		private string m_initialXmlData = null;
 		/// <summary>
 		/// Only the text setting is saved, e.g. &lt;OsmDatabasePlusHillshadingTiles
 		/// name="…"&gt;&lt;Options&gt;&lt;Texte anzeigen="0"/&gt;…
@@ -625,10 +621,10 @@ namespace SoldeVex.OsmBackgroundPlus
 				{
           XmlDocument xmlDoc = new XmlDocument();
           xmlDoc.LoadXml(value);
-          XmlNode navLog = xmlDoc.SelectSingleNode("OsmDatabasePlusHillshadingTiles");
-					if (navLog != null)
+          XmlNode rootNode = xmlDoc.SelectSingleNode("OsmDatabasePlusHillshadingTiles");
+					if (rootNode != null)
 					{
-						XmlNode options = navLog.SelectSingleNode("Options");
+						XmlNode options = rootNode.SelectSingleNode("Options");
 						if (options != null)
 						{
 							XmlNode node = options.SelectSingleNode("Texte");
