@@ -101,11 +101,11 @@ namespace SoldeVex.TileServerBackgroundProvider
                            // 0: Basiskarten
                            // 1: Overlays
                            List<TileServerMap[]> lists = new List<TileServerMap[]>();
-                           XmlNode xmlNodeBaseMaps = node.SelectSingleNode("Basiskarten");
-                           if (xmlNodeBaseMaps != null)
+                           XmlNode xmlNodeMaps = node.SelectSingleNode("Basiskarten");
+                           if (xmlNodeMaps != null)
                            {
                               List<TileServerMap> baseMaps = new List<TileServerMap>();
-                              XmlNodeList maps = xmlNodeBaseMaps.SelectNodes("Map");
+                              XmlNodeList maps = xmlNodeMaps.SelectNodes("Map");
                               if (maps != null && maps.Count > 0)
                               {
                                  fValid = true;
@@ -123,11 +123,11 @@ namespace SoldeVex.TileServerBackgroundProvider
                               }
                            }
                            
-                           xmlNodeBaseMaps = node.SelectSingleNode("Overlays");
-                           if (xmlNodeBaseMaps != null)
+                           xmlNodeMaps = node.SelectSingleNode("Overlays");
+                           if (xmlNodeMaps != null)
                            {
                               List<TileServerMap> overlays = new List<TileServerMap>();
-                              XmlNodeList maps = xmlNodeBaseMaps.SelectNodes("Map");
+                              XmlNodeList maps = xmlNodeMaps.SelectNodes("Map");
                               if (maps != null && maps.Count > 0)
                               {
                                  foreach (XmlNode nodeMap in maps)

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.ComponentModel;
 
-using Win_Utilities = SoldeVex.Windows.Utilities;
+using WindowsUtilities = SoldeVex.Windows.Utilities;
 
 namespace SoldeVex.TileServerBackgroundProvider
 {
@@ -68,7 +68,7 @@ namespace SoldeVex.TileServerBackgroundProvider
         private System.Windows.Forms.Label label13;
         private System.Windows.Forms.NumericUpDown numericUpDownFollowMapsLevel;
         private System.Windows.Forms.CheckBox checkBoxFollowMapsNow;
-        private Win_Utilities.RegistryEntry m_regApplEntry = null;
+        private WindowsUtilities.RegistryEntry m_regApplEntry = null;
 
 		#region Eigene Felder, Properties und Methoden
 
@@ -132,7 +132,7 @@ namespace SoldeVex.TileServerBackgroundProvider
 		/// Der Dialog zeigt sie dann in geeigneter Form an.
 		/// </summary>
 		/// <param name="iLocalAktuell">Anzahl der im Dateisystem vorhandenen Kacheln für die angeforderten Straße(n).</param>
-		/// <param name="iServerAktuell">Anzahl der vom OSM-kompatiblen Serveer(n) zu ladenden Kacheln für die angeforderten Stra4e(n).</param>
+		/// <param name="iServerAktuell">Anzahl der vom OSM-kompatiblen Server(n) zu ladenden Kacheln für die angeforderten Straße(n).</param>
 		/// <param name="iCacheAktuell">Anzahl der aus dem Cache zu ladenden Kacheln für die angeforderte Straße(n).</param>
 		/// <param name="iLocalGesamt">Anzahl der im Dateisystem vorhandenen Kacheln.</param>
 		/// <param name="iServerGesamt">Anzahl der vom Server zu ladenden Kacheln.</param>
@@ -313,14 +313,14 @@ namespace SoldeVex.TileServerBackgroundProvider
                             this.Top = Convert.ToInt32 ( astrPositions [ 1 ] );
                             this.Width = Convert.ToInt32 ( astrPositions [ 2 ] );
                             this.Height = Convert.ToInt32 ( astrPositions [ 3 ] );
-                            Win_Utilities.FormUtilities.AdjustPositionAndSize ( sender as Form, this.Left, this.Top, this.Width, this.Height );
+                            WindowsUtilities.FormUtilities.AdjustPositionAndSize ( sender as Form, this.Left, this.Top, this.Width, this.Height );
 							// Field 6 is the splitContainerLists distance written in FormClosed,
 							// so the saved string has seven fields, e.g.
 							// "100,50,775,437,620,396,189".
 							if ( astrPositions.Length > 4 )
 							{
 								// Merke die Positionen der Splitter.
-								Win_Utilities.FormUtilities.SetSplitterDistance ( this.splitContainerLists, astrPositions [ 6 ] );
+								WindowsUtilities.FormUtilities.SetSplitterDistance ( this.splitContainerLists, astrPositions [ 6 ] );
 							}
                         }
                     }
@@ -489,7 +489,7 @@ namespace SoldeVex.TileServerBackgroundProvider
 
         #region IExtendedChild Members
 
-        Win_Utilities.RegistryEntry Utilities.IExtendedChild.RegistryEntry
+        WindowsUtilities.RegistryEntry Utilities.IExtendedChild.RegistryEntry
         {
             set 
             {

@@ -1,5 +1,3 @@
-using Object = System.Object;
-using Type = System.Type;
 using System;
 using System.Drawing;
 using System.Collections;
@@ -33,11 +31,11 @@ namespace SoldeVex.TileServerBackgroundProvider
 							m_contourLines.DigitalElevationInterfaceType = m_contourLines.DigitalElevationObject.GetType().GetInterface("ITalnoVio2");
 					}
 				}
-				catch (Exception x)
+				catch (Exception ex)
 				{
 					// Any failure while starting the component is only logged, leaving elevation
 					// unavailable instead of failing construction.
-					log.Warn(x);
+					log.Warn(ex);
 				}
 			}
 		}
@@ -73,18 +71,18 @@ namespace SoldeVex.TileServerBackgroundProvider
 						MethodInfo methodInfo = m_hillshading.DigitalElevationInterfaceType.GetMethod("Connect");
 						if (methodInfo != null)
 						{
-							m_hillshading.IsAvailable = (bool)methodInfo.Invoke(m_hillshading.DigitalElevationObject, new Object[] { (int)2, (Object)("V3;" + m_cacheDirectory) });
+							m_hillshading.IsAvailable = (bool)methodInfo.Invoke(m_hillshading.DigitalElevationObject, new Object[] { 2, "V3;" + m_cacheDirectory });
 						}
 
 						// CONTOURS
 						methodInfo = m_hillshading.DigitalElevationInterfaceType.GetMethod("Connect");
 						if (methodInfo != null)
 						{
-							m_contourLines.IsAvailable = (bool)methodInfo.Invoke(m_contourLines.DigitalElevationObject, new Object[] { (int)2, (Object)("V3;" + m_cacheDirectory + ";precise") });
+							m_contourLines.IsAvailable = (bool)methodInfo.Invoke(m_contourLines.DigitalElevationObject, new Object[] { 2, "V3;" + m_cacheDirectory + ";precise" });
 							// If connecting with the ";precise" suffix fails, a second attempt
 							// uses the plain cache string.
 							if (!m_contourLines.IsAvailable)
-								m_contourLines.IsAvailable = (bool)methodInfo.Invoke(m_contourLines.DigitalElevationObject, new Object[] { (int)2, (Object)("V3;" + m_cacheDirectory) });
+								m_contourLines.IsAvailable = (bool)methodInfo.Invoke(m_contourLines.DigitalElevationObject, new Object[] { 2, "V3;" + m_cacheDirectory });
 						}
 					}
 				}
@@ -124,13 +122,13 @@ namespace SoldeVex.TileServerBackgroundProvider
 		/// <summary>
 		/// Returns null when elevation is unavailable or the component has no such method.
 		/// </summary>
-		public Bitmap RetrieveHillshadedBitmap(int zoom, int img0, int img1)
+		public Bitmap RetrieveHillshadedBitmap(int zoom, int tileX, int tileY)
 		{
 			if (IsAvailable)
 			{
 				MethodInfo methodInfo = m_hillshading.DigitalElevationInterfaceType.GetMethod("RetrieveHillshadedBitmap");
 				if (methodInfo != null)
-					return (Bitmap)methodInfo.Invoke(m_hillshading.DigitalElevationObject, new Object[] { (int)zoom, (int)img0, (int)img1 });
+					return (Bitmap)methodInfo.Invoke(m_hillshading.DigitalElevationObject, new Object[] { zoom, tileX, tileY });
 			}
 			return null;
 		}
@@ -142,14 +140,14 @@ namespace SoldeVex.TileServerBackgroundProvider
 		/// <summary>
 		/// iSmooth is passed to the component unchanged; it defaults to 1.
 		/// </summary>
-		public Bitmap RetrieveContourLinesBitmap(int zoom, int img0, int img1, int iSmooth = 1)
+		public Bitmap RetrieveContourLinesBitmap(int zoom, int tileX, int tileY, int iSmooth = 1)
 		{
 			if (m_contourLines.IsAvailable && m_contourLines.DigitalElevationInterfaceType != null)
 			{
 				MethodInfo methodInfo = m_contourLines.DigitalElevationInterfaceType.GetMethod("RetrieveContourLinesBitmap");
 				if (methodInfo != null)
 				{
-					Bitmap b = (Bitmap)methodInfo.Invoke(m_contourLines.DigitalElevationObject, new Object[] { (int)zoom, (int)img0, (int)img1, (int)iSmooth });
+					Bitmap b = (Bitmap)methodInfo.Invoke(m_contourLines.DigitalElevationObject, new Object[] { zoom, tileX, tileY, iSmooth });
 					// Only when CALTAZO_DEBUG is exactly "JA", the component's per-tile debug
 					// entry is copied into DevelopersAid under "Kacheln", keyed by the tile name.
 					if (Environment.GetEnvironmentVariable("CALTAZO_DEBUG") == "JA")
@@ -161,7 +159,7 @@ namespace SoldeVex.TileServerBackgroundProvider
 						Hashtable kachelnLevel1 = ht["Kacheln"] as Hashtable;
 						if (kachelnLevel1 != null)
 						{
-							string name = Str.Tilename(zoom, img0, img1, -1);
+							string name = Str.Tilename(zoom, tileX, tileY, -1);
 							Hashtable hs = DevelopersAid["Kacheln"] as Hashtable;
 							if (hs == null)
 								DevelopersAid["Kacheln"] = hs = new Hashtable();
