@@ -22,7 +22,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 
         public static readonly string ImplementedCategoriesGuid = "{353899B1-448D-4d3b-876D-5F6BBF59BBB6}";
 
-        // COM Registration Methods -- required to properly register fro use in GPAlanyze
+        // COM Registration Methods -- required to properly register for use in GPAlanyze
         [ComRegisterFunction()]
         private static void RegisterFunction(Type t)
         {
@@ -79,7 +79,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
         /// </summary>
         /// <param name="xmlDocument">Ein XmlDokument, das vom GPS Server per GpsLoad() geladen wurde.
         ///                           Es enthält gemäß iGeoNav-Schnittstelle alle relevanten Daten für diesen Provider. In der Regel
-        ///                           wird dies eine abgeänderte Form der Capapbilities sein, die den Bereich begrenzt und die
+        ///                           wird dies eine abgeänderte Form der Capabilities sein, die den Bereich begrenzt und die
         ///                           Bildgröße angibt.
         /// </param>
         /// <param name="hwnd">anfordernde Form, deren Handle angegeben wird. Wird für die doEvents() benötigt
@@ -93,8 +93,8 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
             // instance do not apply here.
             try
             {
-                WmsBackgroundProviderServices servers = new WmsBackgroundProviderServices();
-                servers.WmsBackgroundProviderGetMapCall(xmlDocument, hwnd, canvasWidth, canvasHeight, utmNorth, utmWest, utmSouth, utmEast);
+                WmsBackgroundProviderServices services = new WmsBackgroundProviderServices();
+                services.WmsBackgroundProviderGetMapCall(xmlDocument, hwnd, canvasWidth, canvasHeight, utmNorth, utmWest, utmSouth, utmEast);
             }
             catch (System.IO.IOException ioe)
             {

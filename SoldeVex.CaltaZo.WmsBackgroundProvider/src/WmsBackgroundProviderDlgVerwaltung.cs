@@ -43,7 +43,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 		private SoldeVex.Windows.Utilities.ExtendedTreeView treeView;
 		private System.Windows.Forms.GroupBox groupBoxWMS;
 		private System.Windows.Forms.TextBox textBoxCopyright;
-		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.Label labelCopyright;
 		private System.Windows.Forms.TextBox textBoxUrl;
 		private System.Windows.Forms.Label labelImageFormat;
 		private System.Windows.Forms.Label labelErrorFormat;
@@ -52,14 +52,14 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 		private System.Windows.Forms.Label labelUrl;
 		private System.Windows.Forms.CheckBox checkBoxScaleBounds;
 		private System.Windows.Forms.TextBox textBoxBis;
-		private System.Windows.Forms.Label label2;
+		private System.Windows.Forms.Label labelBis;
 		private System.Windows.Forms.TextBox textBoxVon;
 		private System.Windows.Forms.ImageList imageList;
 		private System.Windows.Forms.Button buttonOk;
 		private System.Windows.Forms.GroupBox groupBoxLayer;
 		private System.Windows.Forms.Button buttonUpdateLayer;
 		private System.Windows.Forms.TextBox textBoxCopyrightDruck;
-		private System.Windows.Forms.Label label3;
+		private System.Windows.Forms.Label labelCopyrightDruck;
 
 		private List<string> m_wmsNameList = new List<string>();
 		private WmsBackgroundProviderRegistry m_wmsRegistry = new WmsBackgroundProviderRegistry();
@@ -81,7 +81,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 		}
 		#endregion
 
-		private void WmsBackgroundProviderDlgVerwaltungV2_Load( object sender, EventArgs e )
+		private void WmsBackgroundProviderDlgVerwaltung_Load( object sender, EventArgs e )
 		{
 			string[] wmsNameArr = m_wmsRegistry.GetWmsList();
 			m_wmsNameList.Clear();
@@ -160,7 +160,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			}
 		}
 
-		private void WmsBackgroundProviderDlgVerwaltungV2_FormClosing( object sender, FormClosingEventArgs e )
+		private void WmsBackgroundProviderDlgVerwaltung_FormClosing( object sender, FormClosingEventArgs e )
 		{
 			if( this.DialogResult == DialogResult.OK )
 			{
@@ -207,7 +207,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			}
 		}
 
-		private void WmsBackgroundProviderDlgVerwaltungV2_FormClosed( object sender, FormClosedEventArgs e )
+		private void WmsBackgroundProviderDlgVerwaltung_FormClosed( object sender, FormClosedEventArgs e )
 		{
 			if( this.DialogResult == DialogResult.OK )
 			{
@@ -335,8 +335,8 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 					SaveOnShowLayerChanged( tnode, false );
 
 					// Kartenkonfiguration: Layer neu ...
-					WmsBackgroundProviderServices lgs = new WmsBackgroundProviderServices();
-					string msg = lgs.WmsBackgroundProviderReregisterWms( this, url, wmsName );
+					WmsBackgroundProviderServices services = new WmsBackgroundProviderServices();
+					string msg = services.WmsBackgroundProviderReregisterWms( this, url, wmsName );
 					if( Str.IsValid( msg ) )
 						throw new Exception( msg );
 				}
@@ -510,8 +510,8 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 
 		private void WmsUnregisterService( string wmsName )
 		{
-			WmsBackgroundProviderServices lgs = new WmsBackgroundProviderServices();
-			if( ! lgs.WmsBackgroundProviderUnregisterWms( wmsName ) )
+			WmsBackgroundProviderServices services = new WmsBackgroundProviderServices();
+			if( ! services.WmsBackgroundProviderUnregisterWms( wmsName ) )
 				throw new Exception( "Löschen des Kartendienstes fehlgeschlagen" );
 		}
 
@@ -846,9 +846,9 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			this.buttonNew = new System.Windows.Forms.Button();
 			this.groupBoxWMS = new System.Windows.Forms.GroupBox();
 			this.textBoxCopyrightDruck = new System.Windows.Forms.TextBox();
-			this.label3 = new System.Windows.Forms.Label();
+			this.labelCopyrightDruck = new System.Windows.Forms.Label();
 			this.textBoxCopyright = new System.Windows.Forms.TextBox();
-			this.label1 = new System.Windows.Forms.Label();
+			this.labelCopyright = new System.Windows.Forms.Label();
 			this.textBoxUrl = new System.Windows.Forms.TextBox();
 			this.labelImageFormat = new System.Windows.Forms.Label();
 			this.labelErrorFormat = new System.Windows.Forms.Label();
@@ -856,7 +856,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			this.comboBoxErrorFormat = new System.Windows.Forms.ComboBox();
 			this.labelUrl = new System.Windows.Forms.Label();
 			this.textBoxBis = new System.Windows.Forms.TextBox();
-			this.label2 = new System.Windows.Forms.Label();
+			this.labelBis = new System.Windows.Forms.Label();
 			this.textBoxVon = new System.Windows.Forms.TextBox();
 			this.checkBoxScaleBounds = new System.Windows.Forms.CheckBox();
 			this.imageList = new System.Windows.Forms.ImageList( this.components );
@@ -932,10 +932,10 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			//
 			this.groupBoxWMS.Anchor = ( (System.Windows.Forms.AnchorStyles.Top) | (System.Windows.Forms.AnchorStyles.Right) );
 			this.groupBoxWMS.Controls.Add( this.textBoxCopyrightDruck );
-			this.groupBoxWMS.Controls.Add( this.label3 );
+			this.groupBoxWMS.Controls.Add( this.labelCopyrightDruck );
 			this.groupBoxWMS.Controls.Add( this.buttonUpdate );
 			this.groupBoxWMS.Controls.Add( this.textBoxCopyright );
-			this.groupBoxWMS.Controls.Add( this.label1 );
+			this.groupBoxWMS.Controls.Add( this.labelCopyright );
 			this.groupBoxWMS.Controls.Add( this.textBoxUrl );
 			this.groupBoxWMS.Controls.Add( this.labelImageFormat );
 			this.groupBoxWMS.Controls.Add( this.labelErrorFormat );
@@ -955,22 +955,22 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			            | System.Windows.Forms.AnchorStyles.Right ) );
 			this.textBoxCopyrightDruck.Location = new System.Drawing.Point( 6, 168 );
 			this.textBoxCopyrightDruck.Multiline = true;
-			this.textBoxCopyrightDruck.Name = "textBox1";
+			this.textBoxCopyrightDruck.Name = "textBoxCopyrightDruck";
 			this.textBoxCopyrightDruck.Size = new System.Drawing.Size( 346, 40 );
 			this.textBoxCopyrightDruck.TabIndex = 11;
 			this.textBoxCopyrightDruck.WordWrap = false;
 			this.textBoxCopyrightDruck.TextChanged += new System.EventHandler( this.textBoxCopyrightDruck_TextChanged );
 			//
-			// label3
+			// labelCopyrightDruck
 			//
-			this.label3.AutoSize = true;
-			this.label3.Font = new System.Drawing.Font( "Microsoft Sans Serif", 8.25F );
-			this.label3.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-			this.label3.Location = new System.Drawing.Point( 3, 152 );
-			this.label3.Name = "label3";
-			this.label3.Size = new System.Drawing.Size( 116, 13 );
-			this.label3.TabIndex = 10;
-			this.label3.Text = "Copyrighttext im Druck:";
+			this.labelCopyrightDruck.AutoSize = true;
+			this.labelCopyrightDruck.Font = new System.Drawing.Font( "Microsoft Sans Serif", 8.25F );
+			this.labelCopyrightDruck.ImeMode = System.Windows.Forms.ImeMode.NoControl;
+			this.labelCopyrightDruck.Location = new System.Drawing.Point( 3, 152 );
+			this.labelCopyrightDruck.Name = "labelCopyrightDruck";
+			this.labelCopyrightDruck.Size = new System.Drawing.Size( 116, 13 );
+			this.labelCopyrightDruck.TabIndex = 10;
+			this.labelCopyrightDruck.Text = "Copyrighttext im Druck:";
 			//
 			// textBoxCopyright
 			//
@@ -984,16 +984,16 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			this.textBoxCopyright.WordWrap = false;
 			this.textBoxCopyright.TextChanged += new System.EventHandler( this.textBoxCopyright_TextChanged );
 			//
-			// label1
+			// labelCopyright
 			//
-			this.label1.AutoSize = true;
-			this.label1.Font = new System.Drawing.Font( "Microsoft Sans Serif", 8.25F );
-			this.label1.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-			this.label1.Location = new System.Drawing.Point( 3, 92 );
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size( 104, 13 );
-			this.label1.TabIndex = 2;
-			this.label1.Text = "Copyrighttext im Bild:";
+			this.labelCopyright.AutoSize = true;
+			this.labelCopyright.Font = new System.Drawing.Font( "Microsoft Sans Serif", 8.25F );
+			this.labelCopyright.ImeMode = System.Windows.Forms.ImeMode.NoControl;
+			this.labelCopyright.Location = new System.Drawing.Point( 3, 92 );
+			this.labelCopyright.Name = "labelCopyright";
+			this.labelCopyright.Size = new System.Drawing.Size( 104, 13 );
+			this.labelCopyright.TabIndex = 2;
+			this.labelCopyright.Text = "Copyrighttext im Bild:";
 			//
 			// textBoxUrl
 			//
@@ -1071,16 +1071,16 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			this.textBoxBis.TabIndex = 14;
 			this.textBoxBis.TextChanged += new System.EventHandler( this.textBoxBis_TextChanged );
 			//
-			// label2
+			// labelBis
 			//
-			this.label2.AutoSize = true;
-			this.label2.Font = new System.Drawing.Font( "Microsoft Sans Serif", 8.25F );
-			this.label2.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-			this.label2.Location = new System.Drawing.Point( 239, 22 );
-			this.label2.Name = "label2";
-			this.label2.Size = new System.Drawing.Size( 35, 13 );
-			this.label2.TabIndex = 13;
-			this.label2.Text = "bis 1 :";
+			this.labelBis.AutoSize = true;
+			this.labelBis.Font = new System.Drawing.Font( "Microsoft Sans Serif", 8.25F );
+			this.labelBis.ImeMode = System.Windows.Forms.ImeMode.NoControl;
+			this.labelBis.Location = new System.Drawing.Point( 239, 22 );
+			this.labelBis.Name = "labelBis";
+			this.labelBis.Size = new System.Drawing.Size( 35, 13 );
+			this.labelBis.TabIndex = 13;
+			this.labelBis.Text = "bis 1 :";
 			//
 			// textBoxVon
 			//
@@ -1145,7 +1145,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			this.groupBoxLayer.Controls.Add( this.buttonUpdateLayer );
 			this.groupBoxLayer.Controls.Add( this.textBoxBis );
 			this.groupBoxLayer.Controls.Add( this.checkBoxScaleBounds );
-			this.groupBoxLayer.Controls.Add( this.label2 );
+			this.groupBoxLayer.Controls.Add( this.labelBis );
 			this.groupBoxLayer.Controls.Add( this.textBoxVon );
 			this.groupBoxLayer.Location = new System.Drawing.Point( 273, 321 );
 			this.groupBoxLayer.Name = "groupBoxLayer";
@@ -1187,9 +1187,9 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "Verwaltung der WMS Layer";
-			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler( this.WmsBackgroundProviderDlgVerwaltungV2_FormClosing );
-			this.FormClosed += new System.Windows.Forms.FormClosedEventHandler( this.WmsBackgroundProviderDlgVerwaltungV2_FormClosed );
-			this.Load += new System.EventHandler( this.WmsBackgroundProviderDlgVerwaltungV2_Load );
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler( this.WmsBackgroundProviderDlgVerwaltung_FormClosing );
+			this.FormClosed += new System.Windows.Forms.FormClosedEventHandler( this.WmsBackgroundProviderDlgVerwaltung_FormClosed );
+			this.Load += new System.EventHandler( this.WmsBackgroundProviderDlgVerwaltung_Load );
 			this.groupBoxWMS.ResumeLayout( false );
 			this.groupBoxWMS.PerformLayout();
 			this.groupBoxLayer.ResumeLayout( false );

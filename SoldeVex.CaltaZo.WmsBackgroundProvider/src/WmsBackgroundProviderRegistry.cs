@@ -117,7 +117,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
         /// </summary>
         public void RefreshRegisteredWms(WmsBackgroundProviderCapability WmsBackgroundProviderCapability)
         {
-            string xmlFileName = xmlSerialize(WmsBackgroundProviderCapability, WmsBackgroundProviderCapability.registryName);
+            xmlSerialize(WmsBackgroundProviderCapability, WmsBackgroundProviderCapability.registryName);
         }
 
         /// <summary>
@@ -170,15 +170,15 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
                 return null;
             // The registry value holds the file name relative to the application-data folder, not
             // a directory.
-            string directory = m_wmsRegEntryWebMapService.GetValue(name, null);
+            string fileName = m_wmsRegEntryWebMapService.GetValue(name, null);
 
             try
             {
-                return xmlDeserialize(directory);
+                return xmlDeserialize(fileName);
             }
             catch (Exception e)
             {
-                log.Warn("WmsBackgroundProviderCapability.xmlDeserialize(" + directory + "): ", e);
+                log.Warn("WmsBackgroundProviderCapability.xmlDeserialize(" + fileName + "): ", e);
                 return null;
             }
         }

@@ -34,14 +34,14 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 		{
 			public string m_crsName;
 
-			public WmsBackgroundProviderCapability KandCap;
-			public List<WmsBackgroundProviderCapabilityLayer> callLayerList; // ausgewählten Layer des aktuellen WmsBackgroundProviderCapability
+			public WmsBackgroundProviderCapability Capability;
+			public List<WmsBackgroundProviderCapabilityLayer> LayerList; // ausgewählten Layer des aktuellen WmsBackgroundProviderCapability
 			public int Zone;
 
-			public WmsBackgroundProviderCapabilityExtension(WmsBackgroundProviderCapability kandCap)
+			public WmsBackgroundProviderCapabilityExtension(WmsBackgroundProviderCapability capability)
 			{
-				this.KandCap = kandCap;
-				this.callLayerList = new List<WmsBackgroundProviderCapabilityLayer>();
+				this.Capability = capability;
+				this.LayerList = new List<WmsBackgroundProviderCapabilityLayer>();
 			}
 
 			public bool SetCoordinateSystemName(string crsName)
@@ -60,9 +60,9 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 						m_crsName = crsName;
 						return true;
 					}
-					else if (this.callLayerList != null)
+					else if (this.LayerList != null)
 					{
-						foreach (WmsBackgroundProviderCapabilityLayer wmsBackgroundProviderCapabilityLayer in this.callLayerList)
+						foreach (WmsBackgroundProviderCapabilityLayer wmsBackgroundProviderCapabilityLayer in this.LayerList)
 						{
 							foreach (string srs in wmsBackgroundProviderCapabilityLayer.srsArray)
 								if (String.Compare(srs, crsName, true) == 0)
@@ -113,7 +113,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			}
 		}
 
-		private static string sCapabilityRequestParams = "REQUEST=GetCapabilities&VERSION=1.1.1&SERVICE=WMS";
+		private static string s_capabilityRequestParams = "REQUEST=GetCapabilities&VERSION=1.1.1&SERVICE=WMS";
 
 		/// <summary>
 		/// Developer's aid hashtable - to be used for debugging purposes only!
@@ -169,7 +169,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 					WmsBackgroundProviderCapabilityExtension wmsCapEx = m_currentWMS;
 					if (wmsCapEx != null)
 					{
-						WmsBackgroundProviderCapability wms = wmsCapEx.KandCap;
+						WmsBackgroundProviderCapability wms = wmsCapEx.Capability;
 
 						StringBuilder sb = new StringBuilder(5000);
 						XmlStringWriter xmlWriter = new XmlStringWriter();
@@ -213,8 +213,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 
 						}
 						sb.Append(xmlWriter.CloseTag());
-						string xmlText = xmlWriter.InitialString + sb.ToString();
-						// The returned text omits the XML declaration that xmlText holds.
+						// The returned text has no XML declaration.
 						return sb.ToString();
 					}
 				}
@@ -334,7 +333,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 																			theLayerList.Add(wmsLayer);
 																	}
 															}
-															wmsCapEx.callLayerList = theLayerList;
+															wmsCapEx.LayerList = theLayerList;
 															// The coordinate system is applied only after the
 															// layer list is replaced, because the check looks
 															// through these layers.
@@ -391,9 +390,9 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 					WmsBackgroundProviderServices.WmsBackgroundProviderCapabilityExtension wmsCapEx = m_currentWMS;
 					if (wmsCapEx != null)
 					{
-						if (wmsCapEx.KandCap.Copyrighttext != null)
+						if (wmsCapEx.Capability.Copyrighttext != null)
 						{
-							var copys = wmsCapEx.KandCap.Copyrighttext.Split("|".ToCharArray());
+							var copys = wmsCapEx.Capability.Copyrighttext.Split("|".ToCharArray());
 							if (copys != null && copys.Length > 0 && copys[0].IsValid())
 							{
 								sb.Append(xmlWriter.OpenTag("Copyright"));
@@ -410,11 +409,11 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 						sb.Append(xmlWriter.InlineTag("line", "Angaben zum Hintergrundbild:"));
 						sb.Append(xmlWriter.InlineTag("line", "Typ: WMS"));
 
-						sb.Append(xmlWriter.InlineTag("line", wmsCapEx.KandCap.registryName));
-						if (wmsCapEx.KandCap.url != null)
+						sb.Append(xmlWriter.InlineTag("line", wmsCapEx.Capability.registryName));
+						if (wmsCapEx.Capability.url != null)
 						{
 							// The tooltip shows the address and its query part on separate lines.
-							var urlParts = wmsCapEx.KandCap.url.Split(new char[] { '?' });
+							var urlParts = wmsCapEx.Capability.url.Split(new char[] { '?' });
 							sb.Append(xmlWriter.InlineTag("line", urlParts[0]));
 							if (urlParts.Length > 1) sb.Append(xmlWriter.InlineTag("line", urlParts[1]));
 						}
@@ -448,7 +447,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 		{
 			WmsBackgroundProviderDlgVerwaltung dlg = new WmsBackgroundProviderDlgVerwaltung();
 
-			dlg.GpsCurrentWMSName = this.m_currentWMS?.KandCap?.registryName;
+			dlg.GpsCurrentWMSName = this.m_currentWMS?.Capability?.registryName;
 			if (dlg.ShowDialog() == DialogResult.OK)
 			{
 				WmsBackgroundProviderCapability cap = dlg.GpsCurrentWMS;
@@ -460,36 +459,36 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 					if (cap.rootLayer.childLayerList != null)
 						foreach (WmsBackgroundProviderCapabilityLayer scl in cap.rootLayer.childLayerList)
 							if (scl.showLayer)
-								capEx.callLayerList.Add(scl);
+								capEx.LayerList.Add(scl);
 
 					this.m_currentWMS = capEx;
 
 					// versuchen, CRS einzustellen
 
-					if (m_currentWMS != null && m_currentWMS.callLayerList != null)
+					if (m_currentWMS != null && m_currentWMS.LayerList != null)
 					{
-						int n = 0;
-						int i = 0;
-						foreach (WmsBackgroundProviderCapabilityLayer layer in m_currentWMS.callLayerList)
+						int shownLayers = 0;
+						int supportingLayers = 0;
+						foreach (WmsBackgroundProviderCapabilityLayer layer in m_currentWMS.LayerList)
 							if (layer.showLayer)
 							{
-								n++;
+								shownLayers++;
 								// UTM and "LAEA-Europe" count as supported by every layer;
 								// otherwise each shown layer must list the name exactly.
 								if (m_crsName.StartsWith("UTM", StringComparison.InvariantCultureIgnoreCase)
 									|| m_crsName == "LAEA-Europe")
-									i++;
+									supportingLayers++;
 								else 
 									foreach (string srs in layer.srsArray) 
 										if (srs == m_crsName)
 											{
-												i++;
+												supportingLayers++;
 												break;
 											}
 							}
 
 						// The coordinate system is set only when every shown layer supports it.
-						if (n == i)
+						if (shownLayers == supportingLayers)
 							this.m_currentWMS.SetCoordinateSystemName(m_crsName);
 					}
 				}
@@ -513,7 +512,6 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 		private string WmsBackgroundProviderRegisterWms(System.Windows.Forms.Form theOwner, string wmsUrl, string wmsName, bool fIgnoreExisting)
 		{
 			XmlDocument xmlCapabilityDocument = null;
-			XmlNode node;
 			WmsBackgroundProviderCapability capabilities = null;
 			string message;
 
@@ -535,8 +533,6 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 				}
 
 				if (xmlCapabilityDocument == null) return "Capability zum WMS konnte nicht erfragt werden";
-
-				node = xmlCapabilityDocument.DocumentType;
 
 				capabilities = null;
 				message = Analyse(theOwner, xmlCapabilityDocument, wmsUrl, out capabilities);
@@ -570,8 +566,8 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			int p = s.IndexOf('?');
 			// The GetCapabilities parameters are appended only when the URL has no query or ends
 			// with "?"; any other query is sent as given.
-			if (p == -1) s = s + "?" + sCapabilityRequestParams;
-			else if (p == s.Length - 1) s += sCapabilityRequestParams;
+			if (p == -1) s = s + "?" + s_capabilityRequestParams;
+			else if (p == s.Length - 1) s += s_capabilityRequestParams;
 
 			log.Info("WMS URL on OpenRead: " + s);
 			
@@ -957,7 +953,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 
 				if (wmsCapExts.Count > 0)
 				{
-					log.Info("WmsBackgroundProviderServices " + wmsCapExts[0].KandCap.registryName + " ausgewählt");
+					log.Info("WmsBackgroundProviderServices " + wmsCapExts[0].Capability.registryName + " ausgewählt");
 					// The automatically found service is kept for later calls, in the host's coordinate system.
 					this.m_currentWMS = wmsCapExts[0];
 					this.m_currentWMS.SetCoordinateSystemName(this.m_crsName);
@@ -1048,7 +1044,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 				int n2 = 0;
 				string theTargetFull1 = "epsg:258" + theZone;
 				string theTargetFull2 = "epsg:326" + theZone;
-				foreach (WmsBackgroundProviderCapabilityLayer layer in wmsCapEx.callLayerList)
+				foreach (WmsBackgroundProviderCapabilityLayer layer in wmsCapEx.LayerList)
 					if (layer.showLayer)
 						{
 							nLayer++;
@@ -1072,7 +1068,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			string imageMimeType = null;
 
 			StringBuilder sb = new StringBuilder();
-			List<WmsBackgroundProviderCapabilityLayer> wmsBackgroundProviderCapabilityLayerArrayList = wmsCapEx.callLayerList;
+			List<WmsBackgroundProviderCapabilityLayer> wmsBackgroundProviderCapabilityLayerArrayList = wmsCapEx.LayerList;
 			foreach (WmsBackgroundProviderCapabilityLayer wmsBackgroundProviderCapabilityLayer in wmsBackgroundProviderCapabilityLayerArrayList)
 				if (wmsBackgroundProviderCapabilityLayer.showLayer)
 			{
@@ -1086,12 +1082,12 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			}
 
 			// With no shown layer the root layer's image type is used, and LAYERS ends up empty.
-			if (imageMimeType == null) imageMimeType = wmsCapEx.KandCap.rootLayer.ImageType;
+			if (imageMimeType == null) imageMimeType = wmsCapEx.Capability.rootLayer.ImageType;
 
 			StringBuilder urlSb = new StringBuilder();
 			// Any query part of the registered URL is dropped, so the GetMap parameters below are
 			// the only ones sent.
-			urlSb.Append(wmsCapEx.KandCap.url.Split(new char[] { '?' })[0].Trim());
+			urlSb.Append(wmsCapEx.Capability.url.Split(new char[] { '?' })[0].Trim());
 			urlSb.Append("?VERSION=1.1.1&");
 			urlSb.Append("REQUEST=GetMap&");
 			urlSb.Append("SERVICE=WMS&");
@@ -1126,13 +1122,13 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 				xmlDocument += w.OpenTag("CaltaZoBackgroundProvider");
 				xmlDocument += w.InlineTag("Result", 0);
 
-				if (wmsCapEx.KandCap.Copyrighttext != null)
+				if (wmsCapEx.Capability.Copyrighttext != null)
 				{
 					// ersetze Copyright-Jahr und Monat
 					string theYear = DateTime.Today.Year.ToString();
 					// The month name follows the current culture.
 					string theMonth = DateTime.Today.ToString("MMMM");
-					var copys = wmsCapEx.KandCap.Copyrighttext
+					var copys = wmsCapEx.Capability.Copyrighttext
 							.Replace("$$YEAR$$", theYear).Replace("$$MONTH$$", theMonth)
 							.Split("|".ToCharArray());
 					xmlDocument += w.OpenTag("Copyright");
@@ -1142,7 +1138,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 						foreach (string copy in copys) xmlDocument += w.InlineTag("line", copy);
 						xmlDocument += w.CloseTag();
 					}
-					copys = wmsCapEx.KandCap.CopyrightDruck?.Replace("$$YEAR$$", theYear).Replace("$$MONTH$$", theMonth)
+					copys = wmsCapEx.Capability.CopyrightDruck?.Replace("$$YEAR$$", theYear).Replace("$$MONTH$$", theMonth)
 							.Split("|".ToCharArray());
 					if (copys != null && copys.Length > 0 && copys[0].IsValid())
 					{
@@ -1170,9 +1166,9 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 
 			try
 			{
-				// The response is handled on a thread-pool thread in HwrAsyncResult, so the image
+				// The response is handled on a thread-pool thread in GetMapResponse, so the image
 				// callback does not run on the caller's thread.
-				httpWebRequest.BeginGetResponse(new AsyncCallback(HwrAsyncResult), httpWebRequest);
+				httpWebRequest.BeginGetResponse(new AsyncCallback(GetMapResponse), httpWebRequest);
 			}
 			catch (Exception x)
 			{
@@ -1181,19 +1177,19 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 			return ReturnCode.OK;
 		}
 
-		private void HwrAsyncResult(IAsyncResult asyncResultI)
+		private void GetMapResponse(IAsyncResult asyncResult)
 		{
-			string bModulName = MethodBase.GetCurrentMethod().Name;
-			log.Debug(">>> Enter " + bModulName);
-			if (asyncResultI.IsCompleted)
+			string methodName = MethodBase.GetCurrentMethod().Name;
+			log.Debug(">>> Enter " + methodName);
+			if (asyncResult.IsCompleted)
 			{
-				HttpWebRequest httpWebRequest = asyncResultI.AsyncState as HttpWebRequest;
+				HttpWebRequest httpWebRequest = asyncResult.AsyncState as HttpWebRequest;
 				try
 				{
 					// The response is closed however it ends. A ContentLength of -1 means the length
 					// is unknown and is still read; a zero-length response delivers nothing and
 					// reports no error.
-					using (WebResponse rsp = httpWebRequest.EndGetResponse(asyncResultI))
+					using (WebResponse rsp = httpWebRequest.EndGetResponse(asyncResult))
 						if ((rsp != null) && ((rsp.ContentLength > 0) || (rsp.ContentLength == -1)))
 						{
 							Stream stream = rsp.GetResponseStream();
@@ -1209,7 +1205,7 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 
 								stream.Close();
 
-								log.DebugFormat(">>> Leave {0}: Image of {1} bytes delivered.", bModulName, rsp.ContentLength);
+								log.DebugFormat(">>> Leave {0}: Image of {1} bytes delivered.", methodName, rsp.ContentLength);
 
 								return;
 							}
@@ -1255,15 +1251,12 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 
 			//_CanvasPixelWidth,_CanvasPixelHight
 			double formWidth = requestWidth / canvasWidth;
-			double formHeigth = requestHeight / canvasHeight;
-
-			// This value is computed but not used in the selection below.
-			int formWidthAndHeigthLOG = (int)Math.Log10(Math.Abs(utmWest));
+			double formHeight = requestHeight / canvasHeight;
 
 			//hypothenuse
-			double formWidthAndHeigth = Math.Pow(Math.Pow(formWidth, 2) + Math.Pow(formHeigth, 2), 0.5);
+			double formWidthAndHeight = Math.Pow(Math.Pow(formWidth, 2) + Math.Pow(formHeight, 2), 0.5);
 
-			log.Debug("WmsBackgroundProviderServices findBestMatchWMS - requestScaleHint: " + formWidthAndHeigth.ToString());
+			log.Debug("WmsBackgroundProviderServices findBestMatchWMS - requestScaleHint: " + formWidthAndHeight.ToString());
 
 			foreach (WmsBackgroundProviderCapability wmsCap in capabilityArray)
 			{
@@ -1309,15 +1302,15 @@ namespace SoldeVex.CaltaZo.WmsBackgroundProvider
 						WmsBackgroundProviderCapabilityLayer layer = wmsBackgroundProviderCapabilityLayerQuerySectionList[i];
 						// The request value is the diagonal of one pixel in map units, e.g. 2 by 2
 						// units per pixel gives about 2.83.
-						if (formWidthAndHeigth < Convert.ToDouble(layer.scaleHint.minScale, CultureInfo.InvariantCulture)
-								|| formWidthAndHeigth > Convert.ToDouble(layer.scaleHint.maxScale, CultureInfo.InvariantCulture))
+						if (formWidthAndHeight < Convert.ToDouble(layer.scaleHint.minScale, CultureInfo.InvariantCulture)
+								|| formWidthAndHeight > Convert.ToDouble(layer.scaleHint.maxScale, CultureInfo.InvariantCulture))
 							wmsBackgroundProviderCapabilityLayerQuerySectionList.Remove(layer);
 					}
 				}
 
 				if (wmsBackgroundProviderCapabilityLayerQuerySectionList.Count > 0)
 				{
-					wmsCapEx.callLayerList = wmsBackgroundProviderCapabilityLayerQuerySectionList;
+					wmsCapEx.LayerList = wmsBackgroundProviderCapabilityLayerQuerySectionList;
 					// The result keeps the order of the registry; the caller uses the first entry.
 					resultsWmsCapExts.Add(wmsCapEx);//zonenkennziffer einkalkulieren
 				}

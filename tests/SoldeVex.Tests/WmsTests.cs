@@ -177,7 +177,7 @@ namespace SoldeVex.Tests
           imageClicked.Invoke(dialog, new object[] { node });
         tree.SelectedNode = node;
         Type(dialog, "textBoxCopyright", "(c) Testdienst $$YEAR$$");
-        Type(dialog, "textBox1", "Testdienst, $$YEAR$$");
+        Type(dialog, "textBoxCopyrightDruck", "Testdienst, $$YEAR$$");
         ComboBox format = Find<ComboBox>(dialog, "comboBoxImageFormat");
         format.Focus();
         format.SelectedItem = "image/jpeg";
